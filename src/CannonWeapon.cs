@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the single-launch-point behaviour unchanged.
+/// </summary>
+public class CannonWeapon : SingleLaunchPointWeapon
+{
+}

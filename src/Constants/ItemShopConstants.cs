@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Constants {
+    public static class ItemShopConstants {
+        public static readonly string[] ShopIds = { "ItemShop" };
+    }
+}

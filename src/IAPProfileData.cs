@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// In-app purchase definition; IsConsumable is a property, so FromJson never sets it.
+/// </summary>
+public class IAPProfileData : BaseProfileData
+{
+    // NOTE: you cannot use properties with this json method
+
+    public static new IAPProfileData FromJson(string json)
+    {
+        return JsonUtility.FromJson<IAPProfileData>(json);
+    }
+
+    public bool IsConsumable { get; protected set; }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to SingleLaunchPointWeapon.
+/// </summary>
+public class RocketWeapon : SingleLaunchPointWeapon {
+
+}

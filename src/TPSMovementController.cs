@@ -1,0 +1,10 @@
+using DG.Tweening;
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to MovableController; it exists as a separate component type.
+/// </summary>
+public class TPSMovementController : MovableController
+{
+
+}
