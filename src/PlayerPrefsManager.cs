@@ -61,6 +61,16 @@ public static class PlayerPrefsManager
         listener(GetBool(key));
     }
     
+    public static void AddListener<T>(string key, System.Action<T> listener)
+    {
+        AddListener(key, (dynamic)listener);
+    }
+
+    public static void RemoveListener<T>(string key, System.Action<T> listener)
+    {
+        RemoveListener(key, (dynamic)listener);
+    }
+
     public static void RemoveListener(string key, System.Action<float> listener)
     {
         if (_floatUpdateListeners.TryGetValue(key, out List<System.Action<float>> listeners))

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using System.Runtime.Remoting.Messaging;
 
 public class SkyVuPatch
 {

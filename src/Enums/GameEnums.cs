@@ -365,7 +365,8 @@ namespace Enums
     {
         Blue,
         Red,
-        Neutral = 100
+        Neutral = 100,
+        Orange
     }
 
     /// <summary>
