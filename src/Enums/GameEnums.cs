@@ -365,12 +365,12 @@ namespace Enums
     {
         Blue,
         Red,
-        Neutral = 100,
-        Orange
+        Orange,
+        Neutral = 100
     }
 
     /// <summary>
-    /// One is 0, Two is 1, Spectator is 2; cast to TeamColors, 2 is no named color.
+    /// One is 0, Two is 1, Spectator is 2; cast to TeamColors, 2 is Orange.
     /// </summary>
     public enum TeamNumbers
     {

@@ -110,7 +110,7 @@ namespace UnityEngine
                     if (IsStandIn(t))
                     {
                         object value = field.GetValue(from);
-                        if (field.FieldType.IsValueType || value is string || value is Object)
+                        if (field.FieldType.IsValueType || value is string || value is Object || value is Array)
                         {
                             field.SetValue(to, Copy(value, field.FieldType, clones));
                         }

@@ -202,11 +202,20 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        public void Apply()
+        {
+        }
     }
 
     public class Sprite : Object
     {
         public Texture2D texture { get; internal set; } = new Texture2D();
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite { texture = texture, name = texture.name };
+        }
     }
 
     public class AudioClip : Object
@@ -216,7 +225,29 @@ namespace UnityEngine
 
     public class Material : Object
     {
+        private readonly Dictionary<string, float> _values = new Dictionary<string, float>();
+
         public Color color { get; set; } = Color.white;
+
+        public bool HasProperty(string property)
+        {
+            return property == "_Color" || _values.ContainsKey(property);
+        }
+
+        public void SetFloat(string property, float value)
+        {
+            _values[property] = value;
+        }
+
+        public void SetInt(string property, int value)
+        {
+            _values[property] = value;
+        }
+
+        public float GetFloat(string property)
+        {
+            return _values.TryGetValue(property, out float value) ? value : 0f;
+        }
     }
 
     public class Mesh : Object

@@ -268,6 +268,19 @@ namespace UnityEngine
             Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
         }
 
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        {
+            Quaternion delta = Quaternion.AngleAxis(angle, axis);
+            if (relativeTo == Space.Self)
+            {
+                localRotation = localRotation * delta;
+            }
+            else
+            {
+                rotation = delta * rotation;
+            }
+        }
+
         public void LookAt(Transform target)
         {
             LookAt(target.position);

@@ -1,0 +1,8 @@
+// Namespaces that files name in `using` lines with nothing used from them.
+namespace Then.Match
+{
+}
+
+namespace Chimera.GameSparks
+{
+}

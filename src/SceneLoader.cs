@@ -1,0 +1,32 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Loads the game's scenes asynchronously and tells who waits when a load starts.
+/// </summary>
+public static class SceneLoader
+{
+    public static event Action<AsyncOperation> AsyncLevelLoadStarted;
+
+    public static void LoadLobby()
+    {
+        LoadLevelAsync(Constants.SceneNames.Scenes.Lobby.ToString());
+    }
+
+    public static void LoadMatchmaking()
+    {
+        LoadLevelAsync(Constants.SceneNames.Scenes.Matchmaking.ToString());
+    }
+
+    public static void LoadBootloader()
+    {
+        LoadLevelAsync(Constants.SceneNames.Scenes.Bootloader.ToString());
+    }
+
+    public static void LoadLevelAsync(string sceneName)
+    {
+        AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);
+        AsyncLevelLoadStarted?.Invoke(operation);
+    }
+}
