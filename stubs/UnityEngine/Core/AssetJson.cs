@@ -17,7 +17,11 @@ namespace UnityEngine
 
         internal static Object Load(string file, string path)
         {
-            var json = JObject.Parse(File.ReadAllText(file));
+            return Load(JObject.Parse(File.ReadAllText(file)), path);
+        }
+
+        internal static Object Load(JObject json, string path)
+        {
             if (json["components"] != null || json["children"] != null)
             {
                 var fieldsToSet = new List<Action>();
