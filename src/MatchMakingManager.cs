@@ -241,7 +241,7 @@ public static class MatchMakingManager
                         {
                             IsOpen = true,
                             IsVisible = true,
-                            MaxPlayers = Convert.ToByte(Utils.ConfigDataManager.GetConfigDataInt(Enums.ConfigDataKeys.lobbyMaxPlayers)),
+                            MaxPlayers = Convert.ToByte(ConfigDataManager.GetConfigDataInt(Enums.ConfigDataKeys.lobbyMaxPlayers)),
                             CustomRoomProperties = GameSettingsManager.Instance.GetRoomProperties(),
                             CustomRoomPropertiesForLobby = _publiclyViewedRoomProperties 
                         });
@@ -273,7 +273,7 @@ public static class MatchMakingManager
     {
         //Set up game settings
         GameSettingsManager.Instance.ResetGameSettings();
-        GameSettingsManager.Instance.MatchLength = Utils.ConfigDataManager.GetConfigDataFloat(Enums.ConfigDataKeys.roomMatchLength);
+        GameSettingsManager.Instance.MatchLength = ConfigDataManager.GetConfigDataFloat(Enums.ConfigDataKeys.roomMatchLength);
         GameSettingsManager.Instance.RoomName = roomName;
         GameSettingsManager.Instance.LevelName = Constants.SceneNames.GetRandomMap();
         GameSettingsManager.Instance.NumberOfTeams = 2;

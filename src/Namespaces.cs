@@ -6,3 +6,11 @@ namespace Then.Match
 namespace Chimera.GameSparks
 {
 }
+
+namespace ObjectExtensions
+{
+}
+
+namespace SkyVu.Common
+{
+}

@@ -46,6 +46,7 @@ public static class NetworkInitializationManager
         EquipmentManager.Init();
         DLCManager.Init();
         TitleNewsManager.Init();
+        APIConnectionManager.Connect();
     }
 
     //--------------SUCCESS--------------//

@@ -19,7 +19,10 @@ public static class SceneLoader
         LoadLevelAsync(Constants.SceneNames.Scenes.Matchmaking.ToString());
     }
 
-    public static void LoadBootloader()
+    /// <summary>
+    /// The unused parameter lets this method stand as a failure callback, which passes the cause.
+    /// </summary>
+    public static void LoadBootloader(string notUsed = null)
     {
         LoadLevelAsync(Constants.SceneNames.Scenes.Bootloader.ToString());
     }

@@ -23,6 +23,10 @@ public static class UserManager
     }
 
     public const string AnonymousUserGamerTag = "Snail";
+    /// <summary>
+    /// The Photon application PhotonConnectionManager connects to; PlayFab issues its tokens.
+    /// </summary>
+    private const string PhotonAppId = "YOUR_PHOTON_APP_ID";
     private const int MinDisplayNameLength = 3;
     private const int MaxDisplayNameLength = 25;
     private static readonly Regex InvalidDisplayNameCharacters = new Regex("[^A-Za-z0-9_ ]");
@@ -30,7 +34,7 @@ public static class UserManager
     private static NetworkUserDataProxy _userDataProxy = new PlayFabUserDataProxy();
     private static int _pendingFetches;
 
-    public static User CurrentUser { get; private set; }
+    public static User CurrentUser { get; private set; } = new User();
 
     public static User AnonymousUser { get; } = new User { GamerTag = AnonymousUserGamerTag };
 
@@ -111,7 +115,7 @@ public static class UserManager
         _userDataProxy.FetchUserInfo(playFabId);
         _userDataProxy.FetchCustomData(playFabId);
         _userDataProxy.FecthCustomReadOnlyData(playFabId);
-        PlayFabClientAPI.GetPhotonAuthenticationToken(new GetPhotonAuthenticationTokenRequest(), result =>
+        PlayFabClientAPI.GetPhotonAuthenticationToken(new GetPhotonAuthenticationTokenRequest { PhotonApplicationId = PhotonAppId }, result =>
         {
             PhotonConnectionManager.Instance.PhotonCustomAuthenticationToken = result.PhotonCustomAuthenticationToken;
             FetchCompleted();

@@ -3,7 +3,6 @@ using System;
 using BestHTTP.SocketIO;
 using BestHTTP.SocketIO.Events;
 using Snails;
-using Snails.Utils;
 using SocketIoEntities;
 using UnityEngine;
 
