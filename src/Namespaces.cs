@@ -6,3 +6,19 @@ namespace Then.Match
 namespace Chimera.GameSparks
 {
 }
+
+namespace UI.Narration
+{
+}
+
+namespace Chimera.Utility
+{
+}
+
+namespace ObjectExtensions
+{
+}
+
+namespace SkyVu.Common
+{
+}

@@ -14,12 +14,12 @@ public class UICrosshairSizeController : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        PlayerPrefsManager.AddListener(PlayerPrefConstants.GameSettings.CrosshairSize.ToString(), OnCrosshairSizeChanged);
+        PlayerPrefsManager.AddListener<float>(PlayerPrefConstants.GameSettings.CrosshairSize.ToString(), OnCrosshairSizeChanged);
     }
 
     private void OnDestroy()
     {
-        PlayerPrefsManager.RemoveListener(PlayerPrefConstants.GameSettings.CrosshairSize.ToString(), OnCrosshairSizeChanged);
+        PlayerPrefsManager.RemoveListener<float>(PlayerPrefConstants.GameSettings.CrosshairSize.ToString(), OnCrosshairSizeChanged);
     }
 
     private void OnCrosshairSizeChanged(float value)

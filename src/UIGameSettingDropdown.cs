@@ -85,6 +85,7 @@ public class UIGameSettingDropdown : UIGameSettingController
         {
             _valueChanged(_dropdown.value);
         }
+        IsDirty = false;
     }
 
     public override void SetDefaultValue()

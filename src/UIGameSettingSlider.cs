@@ -98,6 +98,7 @@ public class UIGameSettingSlider : UIGameSettingController
         {
             _slider.value = PlayerPrefs.GetFloat(_settingKeyName.ToString());
         }
+        IsDirty = false;
     }
 
     public override void SetDefaultValue()

@@ -39,6 +39,7 @@ public class UIGameSettingToggle : UIGameSettingController
     public override void SetValueFromSave()
     {
         _toggleButton.On = PlayerPrefsManager.GetBool(_settingKeyName.ToString());
+        IsDirty = false;
     }
 
     public override void SetDefaultValue()

@@ -55,6 +55,13 @@ public class UIGameSettingsManager : MonoBehaviourSingleton<UIGameSettingsManage
       button.onClick.AddListener(Close);
     }
 
+    _qualitySettingsController.Init();
+    _qualitySettingsController.SubscribeToPlayerPrefs();
+    foreach (var qualitySetting in _qualitySettings)
+    {
+      qualitySetting.Init();
+    }
+
     foreach (var gameSetting in _gameSettings)
     {
       gameSetting.Init();

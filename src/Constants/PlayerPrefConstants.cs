@@ -17,7 +17,12 @@ namespace Constants
             InvertYAxis,
             CameraLockToggle,
             MusicVolume,
-            SoundEffectsVolume
+            SoundEffectsVolume,
+            AnisotropicFiltering,
+            AntiAliasing,
+            ShadowResolution,
+            TextureQuality,
+            VSync
         }
     }
 }

@@ -1,4 +1,5 @@
-// Part of the Unity stand-in: reads an asset file. A ScriptableObject is {"type": "Full.Name", "fields": {...}};
+// Part of the Unity stand-in: reads an asset file. A ScriptableObject is {"type": "Full.Name", "fields": {...}}; a piece of
+// art (AudioClip, Sprite ...) is {"type": "Full.Name"} and loads as a blank of that type;
 // a prefab is {"name", "active", "layer", "tag", "components": [{"type", "enabled", "fields"}], "children": [...]}.
 // A field naming an object inside the prefab is {"ref": "Child/Path:TypeName"}, another asset {"asset": "path"}.
 using System;
@@ -27,6 +28,14 @@ namespace UnityEngine
                 return root;
             }
             Type type = FindType((string)json["type"]);
+            if (Resources.IsArt(type))
+            {
+                // Art that the repo leaves out: the file names only its type, so a load that asks
+                // for no type still gets a blank of the right one.
+                var art = (Object)Activator.CreateInstance(type, true);
+                art.name = Path.GetFileName(path);
+                return art;
+            }
             var asset = (ScriptableObject)Activator.CreateInstance(type, true);
             asset.name = Path.GetFileName(path);
             SetFields(asset, json["fields"] as JObject, null);
