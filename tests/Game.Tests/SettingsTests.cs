@@ -1,0 +1,263 @@
+using System.Collections.Generic;
+using System.Linq;
+using Constants;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SettingsTests : TestWorld
+    {
+        public override void Dispose()
+        {
+            // Through OnDestroy, so the PlayerPrefsManager listeners leave with their objects.
+            foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+            {
+                Object.Destroy(go);
+            }
+            UnityHost.RunFrame();
+            Rewired.ReInput.players.GetPlayer(0).SetButton((int)SkyVuInput.Options.Inventory, false);
+            base.Dispose();
+        }
+
+        private static T Add<T>(string name, GameObject parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent.transform, false);
+            }
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        private static AudioSource Source(AudioManager audio, string name)
+        {
+            return audio.GetComponentsInChildren<AudioSource>().Single(s => s.gameObject.name == name);
+        }
+
+        [Fact]
+        public void AudioPlaysUiSoundsAndMusicAtTheSavedVolumesAndFadesMusicOut()
+        {
+            PlayerPrefs.SetFloat("SoundEffectsVolume", 0.5f);
+            AudioManager audio = AudioManager.Instance;
+            AudioSource effects = Source(audio, "SoundEffectsAudioSource");
+            AudioSource music = Source(audio, "MusicAudioSource");
+
+            audio.PlayResourceAudioClip("NoSuchSound");
+            Assert.False(effects.isPlaying);
+            audio.PlayUISoundEffect(Enums.UISoundEffect.GenericTap);
+            Assert.True(effects.isPlaying);
+            Assert.Equal(0.5f, effects.volume);
+
+            audio.PlayMusic(Resources.Load<AudioClip>("Music/Lobby"), 0.5f);
+            Assert.True(music.isPlaying && music.loop);
+            Assert.Equal(0.25f, music.volume);
+            audio.FadeOutMusic(1f);
+            UnityHost.RunFrames(2);
+            Assert.InRange(music.volume, 0.01f, 0.24f);
+            Assert.True(UnityHost.RunUntil(() => !music.isPlaying, 100));
+            Assert.Equal(0.5f, music.volume);
+        }
+
+        [Fact]
+        public void GlobalVolumesAreSavedAndMuteKeepsThem()
+        {
+            AudioManager audio = AudioManager.Instance;
+            audio.SetGlobalMusicVolume(0.3f);
+            audio.SetGlobalSoundEffectsVolume(0.6f);
+            audio.Mute();
+            Assert.Equal(0f, Source(audio, "MusicAudioSource").volume);
+            audio.Unmute();
+
+            Assert.Equal(0.3f, Source(audio, "MusicAudioSource").volume);
+            Assert.Equal(0.6f, Source(audio, "SoundEffectsAudioSource").volume);
+            PlayerPrefs.Unload();
+            Assert.Equal(0.3f, PlayerPrefs.GetFloat("MusicVolume"));
+            Assert.Equal(0.6f, PlayerPrefs.GetFloat("SoundEffectsVolume"));
+        }
+
+        [Fact]
+        public void AudioComponentWaitsForItsClipToEndBeforeTheEventPlaysAgain()
+        {
+            var clip = Resources.Load<AudioClip>("Sounds/Attack");
+            clip.length = 0.5f;
+            var list = new AudioComponent.AudioList(Enums.AudioEventType.Attack);
+            list.AudioClips.Add(new AudioComponent.CustomAudioClip { AudioClip = clip });
+            var go = new GameObject("Snail");
+            go.SetActive(false);
+            var sounds = go.AddComponent<AudioComponent>();
+            sounds.AudioClips.Add(list);
+            go.SetActive(true);
+            UnityHost.RunFrame();
+
+            Assert.Same(clip, sounds.PlaySound(Enums.AudioEventType.Attack));
+            Assert.Null(sounds.PlaySound(Enums.AudioEventType.Attack));
+            Assert.Null(sounds.PlaySound(Enums.AudioEventType.Death));
+            UnityHost.RunFrames(11);
+            Assert.Same(clip, sounds.PlaySound(Enums.AudioEventType.Attack));
+        }
+
+        [Fact]
+        public void SoundSliderSetsTheVolumeOfEachSourceWithinItsAuthoredLevel()
+        {
+            var slider = Add<Slider>("SoundEffects");
+            var setting = slider.gameObject.AddComponent<UIGameSettingSlider>();
+            SetField(setting, "_settingKeyName", PlayerPrefConstants.GameSettings.SoundEffectsVolume);
+            SetField(setting, "_defaultValue", 1f);
+            SetField(setting, "_value", Add<TextMeshProUGUI>("Value"));
+            setting.Init();
+            SetField(slider.gameObject.AddComponent<SoundEffectSettingBroadcaster>(), "_settingSlider", setting);
+            var source = Add<AudioSource>("Waterfall");
+            source.volume = 0.8f;
+            source.gameObject.AddComponent<SoundEffectSettingUpdater>();
+            UnityHost.RunFrames(2);
+
+            slider.value = 0.5f;
+
+            Assert.Equal(0.4f, source.volume, 3);
+            Assert.True(setting.IsDirty);
+        }
+
+        [Fact]
+        public void CrosshairAndHighQualityFollowTheirSavedSettings()
+        {
+            var crosshair = Add<UICrosshairSizeController>("Crosshair");
+            Add<HighQualityToggleController>("Quality");
+
+            PlayerPrefsManager.SaveValue(PlayerPrefConstants.GameSettings.CrosshairSize.ToString(), 1.5f);
+            PlayerPrefsManager.SaveValue(PlayerPrefConstants.GameSettings.HighQualityToggle.ToString(), true);
+            Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), crosshair.transform.localScale);
+            Assert.Equal(3, QualitySettings.GetQualityLevel());
+
+            PlayerPrefsManager.SaveValue(PlayerPrefConstants.GameSettings.HighQualityToggle.ToString(), false);
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
+        }
+
+        [Fact]
+        public void ToggleSettingSavesItsDefaultAndDiscardingRestoresTheSavedValue()
+        {
+            var button = Add<Button>("InvertY");
+            var toggle = button.gameObject.AddComponent<UIToggleButton>();
+            var setting = button.gameObject.AddComponent<UIGameSettingToggle>();
+            SetField(setting, "_settingKeyName", PlayerPrefConstants.GameSettings.InvertYAxis);
+            SetField(setting, "_defaultValue", true);
+            var heard = new List<bool>();
+            PlayerPrefsManager.AddListener(PlayerPrefConstants.GameSettings.InvertYAxis.ToString(), (System.Action<bool>)heard.Add);
+
+            setting.Init();
+            Assert.True(toggle.On);
+            Assert.False(setting.IsDirty);
+            button.onClick.Invoke();
+            Assert.False(toggle.On);
+            Assert.True(setting.IsDirty);
+
+            setting.SetValueFromSave();
+
+            Assert.True(toggle.On);
+            Assert.False(setting.IsDirty);
+            Assert.Equal(new[] { false, true }, heard);
+        }
+
+        [Fact]
+        public void ResolutionsAreListedLargestFirstAndASavedIndexPastTheListResetsToTheFirst()
+        {
+            PlayerPrefs.SetInt(PlayerPrefConstants.GameSettings.Resolution.ToString(), 7);
+            Screen.SetResolution(800, 600, true);
+            var panel = new GameObject("Video");
+            UIGameSettingDropdown Dropdown(string name)
+            {
+                var dropdown = Add<TMP_Dropdown>(name, panel);
+                return dropdown.gameObject.AddComponent<UIGameSettingDropdown>();
+            }
+            UIGameSettingDropdown resolution = Dropdown("Resolution");
+            var controller = panel.AddComponent<UIQualitySettingsController>();
+            SetField(controller, "_resolutionDropdown", resolution);
+            SetField(controller, "_fullScreenDropdown", Dropdown("Fullscreen"));
+            SetField(controller, "_qualityDropdown", Dropdown("Quality"));
+            SetField(controller, "_qualitySettings", new List<UIQualitySettingBase>());
+
+            controller.Init();
+            controller.SubscribeToPlayerPrefs();
+
+            Assert.Equal(new[] { "1920 x 1080", "1280 x 720" }, resolution.DropDown.options.Select(o => o.text));
+            Assert.Equal(0, PlayerPrefs.GetInt(PlayerPrefConstants.GameSettings.Resolution.ToString()));
+            Assert.Equal(1920, Screen.width);
+            Assert.Equal(1080, Screen.height);
+        }
+
+        [Fact]
+        public void InputActionTogglesItsPanelAndTheHudHidesWhileThePanelIsOpen()
+        {
+            var hud = Add<HideWhileUIActive>("Hud");
+            var panel = Add<KeyToggledUI>("Inventory");
+            SetField(panel, "_toggleAction", SkyVuInput.Options.Inventory);
+            Rewired.Player player = Rewired.ReInput.players.GetPlayer(0);
+            UnityHost.RunFrame();
+
+            player.SetButton("Inventory", true);
+            UnityHost.RunFrames(2);
+            Assert.True(panel.IsShown);
+            Assert.True(SkyVuInput.GetButton(SkyVuInput.Options.Inventory));
+            Assert.False(hud.gameObject.activeSelf);
+
+            player.SetButton("Inventory", false);
+            UnityHost.RunFrame();
+            player.SetButton("Inventory", true);
+            UnityHost.RunFrame();
+            Assert.False(panel.IsShown);
+            Assert.True(hud.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void TabsShowTheSelectedPageWithItsLabelAndIconColour()
+        {
+            var manager = Add<UITabManager>("Tabs");
+            var label = Add<TextMeshProUGUI>("Label", manager.gameObject);
+            UIIconTabHeader Tab(string name)
+            {
+                var header = Add<Button>(name, manager.gameObject).gameObject.AddComponent<UIIconTabHeader>();
+                SetField(header, "_labelText", name);
+                SetField(header, "_content", new GameObject(name + "Page"));
+                SetField(header, "_background", Add<Image>(name + "Background", header.gameObject));
+                SetField(header, "_icon", Add<Image>(name + "Icon", header.gameObject));
+                return header;
+            }
+            UIIconTabHeader video = Tab("Video");
+            UIIconTabHeader audio = Tab("Audio");
+            SetField(manager, "_tabs", new List<UITabHeader> { video, audio });
+            SetField(manager, "_label", label);
+            UnityHost.RunFrame();
+            Assert.Equal("Video", label.text);
+
+            audio.GetComponent<Button>().onClick.Invoke();
+
+            Assert.Equal("Audio", label.text);
+            Assert.True(GameObject.Find("AudioPage").activeSelf);
+            Assert.Null(GameObject.Find("VideoPage"));
+            Assert.Equal(Color.white, audio.GetComponentsInChildren<Image>().Single(i => i.name == "AudioIcon").color);
+            Assert.Equal(Color.gray, video.GetComponentsInChildren<Image>().Single(i => i.name == "VideoIcon").color);
+        }
+
+        [Fact]
+        public void PanelFadesOverTimeAndHidesThroughItsCanvasGroup()
+        {
+            var panel = Add<UIBaseComponentController>("Bubble");
+            var group = panel.GetComponent<CanvasGroup>();
+            group.alpha = 0f;
+
+            panel.StartCoroutine(panel.FadeTo(1f, 0.5f));
+            UnityHost.RunFrames(3);
+            Assert.InRange(group.alpha, 0.05f, 0.95f);
+            UnityHost.RunFrames(10);
+            Assert.Equal(1f, group.alpha);
+            panel.StartCoroutine(panel.FadeTo(0.2f, 0f));
+            Assert.Equal(0.2f, group.alpha);
+
+            panel.HideAndDisableInteractionAndRaycasts();
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.False(group.interactable || group.blocksRaycasts);
+        }
+    }
+}
