@@ -7,6 +7,14 @@ namespace Chimera.GameSparks
 {
 }
 
+namespace UI.Narration
+{
+}
+
+namespace Chimera.Utility
+{
+}
+
 namespace ObjectExtensions
 {
 }
