@@ -79,7 +79,7 @@ namespace Chimera.Unity
       StartCoroutine(this.Heartbeat());
 
       helperThreadAlive = true;
-      this.jsonThread = new Thread(this.JsonDeserializerThread);
+      this.jsonThread = new Thread(this.JsonDeserializerThread) { IsBackground = true };
       this.jsonThread.Start();
 
       context.isSuccessful = true;
@@ -171,7 +171,7 @@ namespace Chimera.Unity
       {
         // parts[0] is the atlas and parts[1] the sprite, so "ui@icon" loads sprite "icon" from
         // atlas "ui".
-        sprite = LoadSprite(parts[1], parts[0], options);
+        sprite = LoadSprite(parts[0], parts[1], options);
       }
       // otherwise it's just a concrete sprite resource
       else
@@ -219,7 +219,7 @@ namespace Chimera.Unity
       string[] parts = spritePath.Split(SPRITE_ATLAS_DELIMITERS, 2);
       if(parts.Length == 2)
       {
-        this.StartCoroutine(this.LoadSpriteCoroutine(parts[1], parts[0], callback, options));
+        this.StartCoroutine(this.LoadSpriteCoroutine(parts[0], parts[1], callback, options));
       }
       else
       {

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's Resources: assets are JSON files under Resources/ next to the program
-// (see AssetJson); missing art comes back as a blank placeholder of the asked type.
+// (see AssetJson); missing art comes back as a blank placeholder of the asked type. Asked for as a TextAsset, a
+// file is its text, as a .json file in Unity's Resources is.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,6 +34,11 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
+            if (type == typeof(TextAsset))
+            {
+                string text = Path.Combine(Root, path + ".json");
+                return File.Exists(text) ? new TextAsset(File.ReadAllText(text)) { name = Path.GetFileName(path) } : null;
+            }
             if (!s_cache.TryGetValue(path, out Object asset) || Object.IsNull(asset))
             {
                 string file = Path.Combine(Root, path + ".json");

@@ -1,11 +1,11 @@
-// Stand-in for UnityEngine's WWW (bundle downloads) and AssetBundle: outside hosts are offline, so a download ends with an error and no bundle.
+// Stand-in for UnityEngine's WWW (downloads) and AssetBundle: outside hosts are offline, so a download ends with an error and no bundle or texture.
 using System;
 
 namespace UnityEngine
 {
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        private WWW(string url)
+        public WWW(string url)
         {
             this.url = url;
             error = "Cannot connect to destination host";
@@ -22,6 +22,11 @@ namespace UnityEngine
         }
 
         public AssetBundle assetBundle
+        {
+            get { return null; }
+        }
+
+        public Texture2D texture
         {
             get { return null; }
         }

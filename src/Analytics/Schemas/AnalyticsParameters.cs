@@ -1,0 +1,55 @@
+namespace Analytics.Schemas
+{
+    /// <summary>
+    /// The DeltaDNA event parameter names: each member's name is the name sent.
+    /// </summary>
+    public enum AnalyticsParameters
+    {
+        clientVersion,
+        facebook_id,
+        payer,
+        serverVersion,
+        time_played_minutes,
+        timezoneOffset,
+        title_id,
+        user_skill,
+        hub_time,
+        hub_exit_reason,
+        transactionName,
+        transactionType,
+        transactionID,
+        transactionReceipt,
+        transactionReceiptSignature,
+        productID,
+        productsReceived,
+        productsSpent,
+        newLoadout,
+        itemType,
+        groupSize,
+        is_private,
+        match_type,
+        wait_time,
+        left_matching_reason,
+        match_ID,
+        mapId,
+        users_in_match,
+        battleWon,
+        damageDealt,
+        deaths,
+        kills,
+        match_end_reason,
+        match_time,
+        opp_team_cnt,
+        shotsTaken,
+        team_cnt,
+        weaponId,
+        weapon_used,
+        x_pos,
+        y_pos,
+        z_pos,
+        is_suicide,
+        from_ai,
+        shopId,
+        itemId
+    }
+}

@@ -1,0 +1,7 @@
+namespace Analytics.Schemas
+{
+    public enum MatchType
+    {
+        team_death_match
+    }
+}
