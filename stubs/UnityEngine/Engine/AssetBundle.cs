@@ -61,6 +61,21 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The downloaded image; null when the download failed.</summary>
+        public Texture2D texture
+        {
+            get
+            {
+                if (_bytes == null)
+                {
+                    return null;
+                }
+                var image = new Texture2D(2, 2);
+                image.LoadImage(_bytes);
+                return image;
+            }
+        }
+
         public override bool keepWaiting
         {
             get { return false; }
