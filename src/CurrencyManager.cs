@@ -51,8 +51,7 @@ public static class CurrencyManager
     /// </summary>
     public static bool CanAfford(BaseProfile profile)
     {
-        return profile != null && profile.Cost != null && profile.Cost.Count > 0
-            && CanAfford(profile.FirstCostType, profile.FirstCostAmount);
+        return profile.Cost.Count > 0 && CanAfford(profile.FirstCostType, profile.FirstCostAmount);
     }
 
     public static Sprite GetCurrencyImage(Enums.CurrencyType type)

@@ -53,7 +53,7 @@ public static class UserInventoryManager
 
     public static bool HasGameItem(BaseProfile profile)
     {
-        return profile != null && HasGameItem(profile.GameItemId);
+        return HasGameItem(profile.GameItemId);
     }
 
     private static void OnUserLoginSucceeded(string playFabId)
