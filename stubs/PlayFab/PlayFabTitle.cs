@@ -112,6 +112,8 @@ namespace PlayFab
         public static readonly Dictionary<string, string> IssuedReceipts = new Dictionary<string, string>();
         /// <summary>Asked with a DLC app id (decimal) by PerformDLCValidation; the Steam stand-in answers. Default: owns nothing.</summary>
         public static Func<string, bool> IsDlcOwned;
+        /// <summary>Set by a test to make every login fail with this error, as an outage would.</summary>
+        public static PlayFabErrorCode? RefuseLoginsWith;
         /// <summary>Asked with a Steam auth ticket by LoginWithSteam: the Steam id it belongs to, or null. Default: no Steam user.</summary>
         public static Func<string, string> SteamIdForTicket;
         public static readonly List<HackerReport> HackerReports = new List<HackerReport>();
@@ -167,6 +169,7 @@ namespace PlayFab
             RecoveryEmailsSent.Clear();
             IsDlcOwned = appId => false;
             SteamIdForTicket = ticket => null;
+            RefuseLoginsWith = null;
             _lastPlayerNumber = 0;
             _lastInstanceNumber = 0;
             LoadData();
@@ -292,6 +295,10 @@ namespace PlayFab
 
         private static LoginResult Login(Account account, bool newlyCreated, GetPlayerCombinedInfoRequestParams info)
         {
+            if (RefuseLoginsWith.HasValue)
+            {
+                throw Error(RefuseLoginsWith.Value, "The service refused the login");
+            }
             if (account.Banned)
             {
                 throw Error(PlayFabErrorCode.AccountBanned, "The account making this request is currently banned");

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -18,14 +21,59 @@ namespace Game.Tests
         {
             UnityHost.Reset();
             UnityHost.PersistentDataPath = DataPath;
+            PlayFab.PlayFabTitle.Reset();
+            PhotonServer.Reset();
+            BestHTTP.SocketIO.Server.ApiServer.Reset();
         }
 
         public virtual void Dispose()
         {
             UnityHost.Reset();
+            PlayFab.PlayFabTitle.Reset();
+            PhotonServer.Reset();
+            BestHTTP.SocketIO.Server.ApiServer.Reset();
             if (Directory.Exists(DataPath))
             {
                 Directory.Delete(DataPath, true);
+            }
+        }
+
+        /// <summary>
+        /// The game keeps its managers in static state, as one program run would. A test that starts
+        /// the game calls this first: it runs the same test again in a fresh load of the game's
+        /// assemblies, as a new program start, and returns true to the caller, whose body is then done.
+        /// </summary>
+        protected bool RunInFreshProgram([CallerMemberName] string test = null)
+        {
+            if (AssemblyLoadContext.GetLoadContext(GetType().Assembly) != AssemblyLoadContext.Default)
+            {
+                return false;
+            }
+            var program = new FreshProgram();
+            Type type = program.LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
+            var instance = (IDisposable)Activator.CreateInstance(type);
+            try
+            {
+                type.GetMethod(test).Invoke(instance, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
+            finally
+            {
+                instance.Dispose();
+            }
+            return true;
+        }
+
+        private class FreshProgram : AssemblyLoadContext
+        {
+            private static readonly string[] Fresh = { "Game", "Stubs", "Example", "Game.Tests" };
+
+            protected override Assembly Load(AssemblyName name)
+            {
+                return Array.IndexOf(Fresh, name.Name) < 0 ? null : LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
             }
         }
 

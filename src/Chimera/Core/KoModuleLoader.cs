@@ -75,7 +75,7 @@ namespace Chimera.Core
             _plainModules.ToList().ForEach(module => module.Dispose());
             _plainModules.Clear();
             string platform = KoProjectSettings.GetCurrentPlatform(true);
-            foreach (Type type in AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes).Where(IsPlainModuleClass))
+            foreach (Type type in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(KoModuleLoader).Assembly).Assemblies.SelectMany(LoadableTypes).Where(IsPlainModuleClass))
             {
                 var platforms = type.GetCustomAttribute<KoModuleSupportedPlatformsAttribute>();
                 if (platforms == null || platforms.platforms.Contains(platform))

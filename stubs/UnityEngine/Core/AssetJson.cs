@@ -88,8 +88,8 @@ namespace UnityEngine
 
         internal static Type FindType(string name)
         {
-            Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
-                ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).FirstOrDefault(t => t.Name == name);
+            Type type = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(AssetJson).Assembly).Assemblies.Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+                ?? System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(AssetJson).Assembly).Assemblies.SelectMany(SafeTypes).FirstOrDefault(t => t.Name == name);
             if (type == null)
             {
                 throw new InvalidOperationException("Asset type not found: " + name);

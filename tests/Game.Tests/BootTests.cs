@@ -1,0 +1,98 @@
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BootTests : TestWorld
+    {
+        private static readonly System.Collections.Generic.List<string> Progress = new System.Collections.Generic.List<string>();
+
+        private static string RunBoot()
+        {
+            BootScene.ProgressLabel.Shown += Progress.Add;
+            UnityHost.RegisterScene(BootScene.Name, BootScene.Build);
+            SceneManager.LoadScene(BootScene.Name);
+            string popup = null;
+            UnityHost.RunUntil(() =>
+            {
+                foreach (var pair in BootScene.PopupsByField)
+                {
+                    if (pair.Value.IsShown)
+                    {
+                        popup = pair.Key;
+                    }
+                }
+                return popup != null || SceneManager.GetActiveScene().name == "Lobby";
+            }, 4000);
+            return popup;
+        }
+
+        [Fact]
+        public void BootFromAFreshDeviceEndsInTheLobby()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            Assert.Null(RunBoot());
+
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+            Assert.Equal(new[] { "Loading 0%", "Logging in 20%", "Connecting to server 48%", "Setting up 65%", "Connecting to lobby 83%", "Entering lobby 100%" }, Progress);
+            Assert.True(LoginManager.IsLoggedIn);
+            Assert.Equal("DeviceID", PlayerPrefs.GetString("LastLoginMethod"));
+            Assert.Equal("Lobby", PhotonNetwork.room.Name);
+        }
+
+        [Fact]
+        public void RefusedLoginShowsTheLoginFailedPopup()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PlayFab.PlayFabTitle.AddAccount(SystemInfo.deviceUniqueIdentifier);
+            PlayFab.PlayFabTitle.RefuseLoginsWith = PlayFab.PlayFabErrorCode.InternalServerError;
+
+            Assert.Equal("_loginFailedPopup", RunBoot());
+        }
+
+        [Fact]
+        public void BannedAccountShowsTheBannedPopup()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PlayFab.PlayFabTitle.AddAccount(SystemInfo.deviceUniqueIdentifier).Banned = true;
+
+            Assert.Equal("_accountBannedPopup", RunBoot());
+        }
+
+        [Fact]
+        public void OlderClientThanTheTitleAsksShowsTheUpdatePopup()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PlayFab.PlayFabTitle.TitleData["gameVersion"] = "2";
+
+            Assert.Equal("_updateGameVersionPopup", RunBoot());
+            Assert.NotEqual("Lobby", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void ServersMarkedUnavailableStopTheBootForPlayers()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PlayFab.PlayFabTitle.TitleData["serversUnavailable"] = "true";
+
+            Assert.Equal("_serverUnavailablePopup", RunBoot());
+        }
+    }
+}
