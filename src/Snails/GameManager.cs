@@ -6,7 +6,7 @@ namespace Snails
     /// The game's controller, kept across scenes: the client version, the input and pause gates
     /// and the way back to the hub.
     /// </summary>
-    public class GameManager : Utils.PersistentMonoBehaviourSingleton<GameManager>
+    public partial class GameManager : Utils.PersistentMonoBehaviourSingleton<GameManager>
     {
         public const int PhotonNetworkGameVersionNumber = 1;
 
