@@ -124,7 +124,7 @@ public abstract class BaseWeapon : MonoBehaviour, IAffectsAccuracy
 	{
 		if (Utils.MonoBehaviourSingleton<GameModeUIManager>.IsInstantiated)
 		{
-			Utils.MonoBehaviourSingleton<GameModeUIManager>.Instance.Crosshairs.UnregisterAccuracyAffector(_aimManager);
+			Utils.MonoBehaviourSingleton<GameModeUIManager>.Instance.Crosshairs.UnregisterAccuracyAffector(this);
 		}
 	}
 

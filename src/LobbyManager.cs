@@ -20,6 +20,7 @@ public class LobbyManager : Utils.MonoBehaviourSingleton<LobbyManager>
         // Any active game mode is destroyed before base.Awake runs the singleton setup.
         Snails.GameManager.Instance.DestroyGameMode();
         base.Awake ();
+        SpawnPlayerObject(Snails.GameManager.Instance.LobbySpawn);
     }
 
     public void SpawnPlayerObject(Enums.LobbySpawn spawnLocation)

@@ -22,3 +22,39 @@ namespace ObjectExtensions
 namespace SkyVu.Common
 {
 }
+
+namespace GameModes
+{
+}
+
+namespace Features.AdjustableSettings
+{
+}
+
+namespace Managers
+{
+}
+
+namespace Snails.Multiplayer
+{
+}
+
+namespace SnailAssets.Processor
+{
+}
+
+namespace UI.TouchControls
+{
+}
+
+namespace Snails.CharacterScripts
+{
+}
+
+namespace CMF
+{
+}
+
+namespace DG.Tweening
+{
+}

@@ -15,4 +15,14 @@ public static class RectTransformExtensions
         rectTransform.offsetMin = Vector2.zero;
         rectTransform.offsetMax = Vector2.zero;
     }
+
+    public static float GetWidth(this RectTransform rectTransform)
+    {
+        return rectTransform.rect.width;
+    }
+
+    public static float GetHeight(this RectTransform rectTransform)
+    {
+        return rectTransform.rect.height;
+    }
 }

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 [RequireComponent(typeof(DamageableController))]
@@ -10,8 +12,47 @@ public class RespawnOnDeathController : OnDeathController {
 	protected float _invincibilityDuration = 2f;
 
 	/// <summary>
-	/// Runs on every client when the respawn RPC arrives; this class does no work there.
+	/// Runs on every client when the respawn RPC arrives. The owner's snail loses its controls
+	/// while its camera zooms out; it is then moved to a spawn point of its team with full health,
+	/// and gets its controls back once the camera has zoomed in. Every copy stays invincible for a
+	/// while from the moment it is alive again.
 	/// </summary>
 	protected override void RemoteRespawn() {
+		StartCoroutine(RespawnRoutine());
+	}
+
+	private IEnumerator RespawnRoutine() {
+		if (photonView.isMine) {
+			_snail.DisableControls();
+			if (_snail.Cam != null) {
+				bool zoomedOut = false;
+				_snail.Cam.DeathCam(() => zoomedOut = true);
+				yield return new WaitUntil(() => zoomedOut);
+			}
+			MoveToSpawnPoint();
+			_health.ResetHealth();
+			if (_snail.Cam != null) {
+				_snail.Cam.CancelDeathCam(_snail.EnableControls);
+			} else {
+				_snail.EnableControls();
+			}
+		}
+		yield return new WaitWhile(() => _health.IsDead);
+		_damageable.enabled = false;
+		yield return new WaitForSeconds(_invincibilityDuration);
+		_damageable.enabled = true;
+	}
+
+	/// <summary>
+	/// A random spawn point of the owner's team; with none in the level the snail stays where it is.
+	/// </summary>
+	private void MoveToSpawnPoint() {
+		var spawns = FindObjectsOfType<TeamSpawn>().Where(spawn => (int)spawn.Team == photonView.owner.TeamId()).ToArray();
+		if (spawns.Length > 0) {
+			Transform spawnPoint = spawns[Random.Range(0, spawns.Length)].transform;
+			transform.position = spawnPoint.position;
+			transform.rotation = spawnPoint.rotation;
+			_snail.Movable.RigidBody.velocity = Vector3.zero;
+		}
 	}
 }

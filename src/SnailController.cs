@@ -302,6 +302,9 @@ public class SnailController : Photon.MonoBehaviour, IPlayer
         Destroy(_healthBar.gameObject);
         // Destroy takes effect at the end of the frame, so _damageable can still be called here.
         _damageable.DisableForLocalPlayer();
+        UILobbyPlayerInfo lobbyPlayerInfo = GetComponentInChildren<UILobbyPlayerInfo>(true);
+        lobbyPlayerInfo.gameObject.SetActive(true);
+        lobbyPlayerInfo.Init(transform, photonView);
     }
 
     void SetupLocalBattleSnail()

@@ -1,4 +1,3 @@
-using Photon;
 using TMPro;
 using UnityEngine;
 

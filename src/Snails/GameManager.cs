@@ -24,6 +24,14 @@ namespace Snails
 
         public static bool IsPaused { get; set; }
 
+        /// <summary>
+        /// Where the hub scene spawns the player, as the last LoadLobby asked.
+        /// </summary>
+        public Enums.LobbySpawn LobbySpawn
+        {
+            get { return _lobbySpawn; }
+        }
+
         public Rewired.UI.ControlMapper.ControlMapper ControlMapper
         {
             get { return _controlMapper; }

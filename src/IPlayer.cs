@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// A player in the match as the rest of the game sees it (the snail).
+/// </summary>
+public interface IPlayer
+{
+    BaseWeapon Weapon { get; }
+
+    Color CurrentTeamColor { get; }
+
+    Transform transform { get; }
+
+    void EnableControls();
+
+    void DisableControls();
+}
