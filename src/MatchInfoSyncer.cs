@@ -68,7 +68,7 @@ public class MatchInfoSyncer : PunBehaviourSingleton<MatchInfoSyncer>
 
         if(!PhotonNetwork.isMasterClient)
         {
-            photonView.RPC(RPC_INIT_SCORE_REQUEST, PhotonTargets.MasterClient, photonView.owner);
+            photonView.RPC(RPC_INIT_SCORE_REQUEST, PhotonTargets.MasterClient, PhotonNetwork.player);
         }
 
         PhotonConnectionManager.Instance.PhotonPlayerConnected += PhotonPlayerConnected;

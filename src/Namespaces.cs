@@ -22,3 +22,19 @@ namespace ObjectExtensions
 namespace SkyVu.Common
 {
 }
+
+namespace SkyVuEngine.Utils
+{
+}
+
+namespace Hats
+{
+}
+
+namespace CustomCharacters
+{
+}
+
+namespace Snails.GameData.Player
+{
+}

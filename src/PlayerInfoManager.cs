@@ -57,6 +57,8 @@ public class PlayerInfoManager : Utils.SelfInstantiatingSingleton<PlayerInfoMana
         {
             playerInfo = new PlayerInfo(player, PhotonNetwork.inRoom ? PhotonNetwork.room.Name : string.Empty);
             playerInfo.teamId = player.TeamId();
+            playerInfo.weaponId = player.WeaponId();
+            playerInfo.weapon = ProfileManager.Instance.GetWeaponProfile(playerInfo.weaponId);
             Add(player.NickName, playerInfo);
         }
         return playerInfo;

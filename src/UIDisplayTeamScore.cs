@@ -14,8 +14,9 @@ public class UIDisplayTeamScore : MonoBehaviour
     {
         Team.ScoreUpdated += TeamScoreUpdated;
 
-        // For a player whose team id is Red, Orange maps to Red and Red maps to Blue. The
-        // serialized colour is then relative to the local player's side.
+        // The serialized colour is relative to the local player's side: Orange is its own team
+        // and Red the other. For a player whose team id is Red, Orange maps to Red and Red maps
+        // to Blue; otherwise Orange maps to Blue.
         Enums.TeamColors teamColor = (Enums.TeamColors)PhotonNetwork.player.TeamId();
         if (teamColor == Enums.TeamColors.Red)
         {
@@ -27,6 +28,10 @@ public class UIDisplayTeamScore : MonoBehaviour
             {
                 _teamColor = Enums.TeamColors.Blue;
             }
+        }
+        else if (_teamColor == Enums.TeamColors.Orange)
+        {
+            _teamColor = Enums.TeamColors.Blue;
         }
     }
 

@@ -303,8 +303,8 @@ public class UIMatchEndPopup : MonoBehaviour
             // Zero amounts hide their display; Set still runs for both.
             _st.gameObject.SetActive(rewards.st > 0);
             _gp.gameObject.SetActive(rewards.gp > 0);
-            _st.Set(Enums.CurrencyType.ST, rewards.st, allowSound: true);
-            _gp.Set(Enums.CurrencyType.GP, rewards.gp, allowSound: true);
+            _st.Set(Enums.CurrencyType.ST, rewards.st, usePlus: true);
+            _gp.Set(Enums.CurrencyType.GP, rewards.gp, usePlus: true);
         }
         else
         {

@@ -86,6 +86,10 @@ public static class UserStatisticsManager
 
 	static void HandleRunCloudScriptSucceeded(Enums.CloudCodeFunctionNames functionName, string result)
 	{
+		if (functionName == Enums.CloudCodeFunctionNames.MatchEndReport)
+		{
+			FetchUserStatistics();
+		}
 	}
 
 	public static int GetUserStat(Enums.UserStat stat)

@@ -4,11 +4,14 @@ using UnityEngine;
 namespace Snails
 {
     /// <summary>
-    /// The match's side of the game controller: the game mode (a TimedMatch it creates and whose
-    /// events it hands on), the winner and the kill event.
+    /// The match's side of the game controller: a match room (any room but the hub's) gets a game
+    /// mode, a TimedMatch whose events this hands on, until the room is left; the winner and the
+    /// kill event.
     /// </summary>
     public partial class GameManager
     {
+        private const string LOBBY_ROOM_PROPERTY = "LobbyRoom";
+
         [SerializeField]
         private GameObject _matchEntitiesPrefab = null;
 
@@ -37,15 +40,30 @@ namespace Snails
         }
 
         /// <summary>
-        /// Starts the match of the room: the game mode is made when none exists yet.
+        /// Starts the match of the room (the master client does, once enough players are in).
         /// </summary>
         public void StartGame()
         {
-            if (_gameMode == null)
+            _gameMode.StartGame();
+        }
+
+        public void RaisePlayerKilled(DamageInfo info)
+        {
+            PlayerKilled?.Invoke(info);
+        }
+
+        private void Start()
+        {
+            PhotonConnectionManager.Instance.JoinedRoom += OnJoinedRoom;
+            PhotonConnectionManager.Instance.LeftRoom += DestroyGameMode;
+        }
+
+        private void OnJoinedRoom(Room room)
+        {
+            if (_gameMode == null && room.CustomProperties[LOBBY_ROOM_PROPERTY] as bool? != true)
             {
                 CreateGameMode();
             }
-            _gameMode.StartGame();
         }
 
         private void CreateGameMode()
@@ -61,18 +79,13 @@ namespace Snails
             _gameMode.OnMatchEnded += winner => WinningTeam = winner;
         }
 
-        public void DestroyGameMode()
+        private void DestroyGameMode()
         {
             if (_gameMode != null)
             {
                 Destroy(_gameMode.gameObject);
                 _gameMode = null;
             }
-        }
-
-        public void RaisePlayerKilled(DamageInfo info)
-        {
-            PlayerKilled?.Invoke(info);
         }
     }
 }
