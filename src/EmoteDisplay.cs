@@ -3,14 +3,14 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shows an emote on a player's plate: fades it in, holds it, then fades it out. A new emote
-/// restarts the sequence.
+/// Shows an emote's sprite on a plate: fades in, holds, then fades out; a new emote starts over.
 /// </summary>
 public class EmoteDisplay : UIBaseComponentController
 {
     [SerializeField] private Image _emoteImage;
+    [SerializeField] private float _maxAlpha = 1f;
     [SerializeField] private float _displayTime = 2f;
-    [SerializeField] private float _fadeTime = 0.2f;
+    [SerializeField] private float _fadeTime = .3f;
 
     private Coroutine _showEmoteRoutine;
 
@@ -26,9 +26,9 @@ public class EmoteDisplay : UIBaseComponentController
 
     private IEnumerator ShowEmoteRoutine()
     {
-        yield return StartCoroutine(FadeTo(1f, _fadeTime));
+        yield return StartCoroutine(FadeTo(_maxAlpha, _fadeTime));
         yield return new WaitForSeconds(_displayTime);
-        yield return StartCoroutine(FadeTo(0f, _fadeTime));
+        yield return StartCoroutine(FadeTo(0, _fadeTime));
         _showEmoteRoutine = null;
     }
 }

@@ -1,13 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// A player's snail, as the match reaches it through IdManager.
+/// A player in the match as the rest of the game sees it (the snail).
 /// </summary>
 public interface IPlayer
 {
-    Transform transform { get; }
-
     Color CurrentTeamColor { get; }
+
+    Transform transform { get; }
 
     void EnableControls();
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The snails in the room, by their owner's player id, as each registers when it spawns.
+/// The players in the room by their Photon owner id.
 /// </summary>
 public static class IdManager
 {
@@ -23,12 +23,16 @@ public static class IdManager
     }
 
     /// <summary>
-    /// Null while the player has no snail.
+    /// Null for a null or unknown player.
     /// </summary>
     public static IPlayer GetPlayer(PhotonPlayer player)
     {
         PlayerIdentification identification;
-        return _playerIdentifications.TryGetValue(player.ID, out identification) ? identification.Player : null;
+        if (player != null && _playerIdentifications.TryGetValue(player.ID, out identification))
+        {
+            return identification.Player;
+        }
+        return null;
     }
 
     public static void ClearLists()

@@ -1,4 +1,20 @@
 // Namespaces that files name in `using` lines with nothing used from them.
+namespace SkyVuEngine.Utils
+{
+}
+
+namespace Hats
+{
+}
+
+namespace CustomCharacters
+{
+}
+
+namespace Snails.GameData.Player
+{
+}
+
 namespace Then.Match
 {
 }
@@ -20,21 +36,5 @@ namespace ObjectExtensions
 }
 
 namespace SkyVu.Common
-{
-}
-
-namespace SkyVuEngine.Utils
-{
-}
-
-namespace Hats
-{
-}
-
-namespace CustomCharacters
-{
-}
-
-namespace Snails.GameData.Player
 {
 }

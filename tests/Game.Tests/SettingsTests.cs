@@ -260,4 +260,176 @@ namespace Game.Tests
             Assert.False(group.interactable || group.blocksRaycasts);
         }
     }
+
+    public class SettingsMenuTests : TestWorld
+    {
+        private GameObject _popup, _panel, _leave;
+        private UIGameSettingsManager _manager;
+        private Slider _slider;
+        private Button _close;
+        private TMP_Dropdown _anisotropic;
+
+        public override void Dispose()
+        {
+            foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+            {
+                Object.Destroy(go);
+            }
+            UnityHost.RunFrame();
+            base.Dispose();
+        }
+
+        private UIGameSettingDropdown Dropdown(string name, PlayerPrefConstants.GameSettings key, int defaultValue)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(_panel.transform, false);
+            var setting = go.AddComponent<UIGameSettingDropdown>();
+            setting._dropdown = go.AddComponent<TMP_Dropdown>();
+            SetField(setting, "_settingKeyName", key);
+            SetField(setting, "_defaultValue", defaultValue);
+            return setting;
+        }
+
+        /// <summary>The settings menu as its scene holds it: the manager beside its ToggledUI, the controls in a hidden panel.</summary>
+        private void BuildMenu()
+        {
+            var root = new GameObject("Settings");
+            root.SetActive(false);
+            _panel = new GameObject("Panel");
+            _panel.transform.SetParent(root.transform, false);
+            _popup = new GameObject("ApplyPopup");
+            _popup.transform.SetParent(root.transform, false);
+            _close = new GameObject("Close").AddComponent<Button>();
+
+            _slider = new GameObject("Crosshair").AddComponent<Slider>();
+            _slider.transform.SetParent(_panel.transform, false);
+            _slider.minValue = 0.5f;
+            _slider.maxValue = 2f;
+            var crosshair = _slider.gameObject.AddComponent<UIGameSettingSlider>();
+            SetField(crosshair, "_settingKeyName", PlayerPrefConstants.GameSettings.CrosshairSize);
+            SetField(crosshair, "_defaultValue", 1f);
+            SetField(crosshair, "_value", new GameObject("Value").AddComponent<TextMeshProUGUI>());
+
+            UIGameSettingDropdown quality = Dropdown("Quality", PlayerPrefConstants.GameSettings.QualityLevel, 3);
+            UIGameSettingDropdown anisotropic = Dropdown("Anisotropic", PlayerPrefConstants.GameSettings.AnisotropicFiltering, 1);
+            _anisotropic = anisotropic.DropDown;
+            UIGameSettingDropdown resolution = Dropdown("Resolution", PlayerPrefConstants.GameSettings.Resolution, 0);
+            UIGameSettingDropdown fullscreen = Dropdown("Fullscreen", PlayerPrefConstants.GameSettings.Fullscreen, 1);
+            var controller = _panel.AddComponent<UIQualitySettingsController>();
+            var anisotropicSetting = anisotropic.gameObject.AddComponent<UIAnisotripicQualitySetting>();
+            SetField(anisotropicSetting, "_settingKeyName", PlayerPrefConstants.GameSettings.AnisotropicFiltering);
+            SetField(anisotropicSetting, "_dropdown", anisotropic);
+            SetField(anisotropicSetting, "_qualitySettingsController", controller);
+            SetField(controller, "_resolutionDropdown", resolution);
+            SetField(controller, "_fullScreenDropdown", fullscreen);
+            SetField(controller, "_qualityDropdown", quality);
+            SetField(controller, "_qualitySettings", new List<UIQualitySettingBase> { anisotropicSetting });
+
+            var toggled = root.AddComponent<ToggledUI>();
+            SetField(toggled, "_content", _panel);
+            _manager = root.AddComponent<UIGameSettingsManager>();
+            SetField(_manager, "_closeButtons", new[] { _close });
+            SetField(_manager, "_gameSettings", new UIGameSettingController[] { crosshair, quality, anisotropic, resolution, fullscreen });
+            _leave = new GameObject("Leave");
+            _leave.transform.SetParent(root.transform, false);
+            SetField(_manager, "_leaveMatchButton", _leave);
+            SetField(_manager, "_quitButton", new GameObject("Quit"));
+            SetField(_manager, "_toggledUI", toggled);
+            SetField(_manager, "_applyConfirmationPopup", _popup);
+            SetField(_manager, "_qualitySettings", new UIQualitySettingBase[] { anisotropicSetting });
+            SetField(_manager, "_qualitySettingsController", controller);
+            _panel.SetActive(false);
+            root.SetActive(true);
+            UnityHost.RunFrame();
+        }
+
+        [Fact]
+        public void MenuStartSavesEachDefaultAndAppliesTheVideoSettings()
+        {
+            Screen.SetResolution(800, 600, false);
+            QualitySettings.SetQualityLevel(0);
+            var crosshair = new GameObject("Crosshair").AddComponent<UICrosshairSizeController>();
+
+            BuildMenu();
+
+            Assert.Equal(1f, PlayerPrefs.GetFloat(PlayerPrefConstants.GameSettings.CrosshairSize.ToString()));
+            Assert.Equal(Vector3.one, crosshair.transform.localScale);
+            Assert.Equal(3, QualitySettings.GetQualityLevel());
+            Assert.False(_anisotropic.interactable);
+            Assert.Equal(1920, Screen.width);
+            Assert.True(Screen.fullScreen);
+        }
+
+        [Fact]
+        public void SavedCustomQualityAppliesItsOwnFieldsAtStart()
+        {
+            PlayerPrefs.SetInt(PlayerPrefConstants.GameSettings.QualityLevel.ToString(), QualitySettings.names.Length);
+            PlayerPrefs.SetInt(PlayerPrefConstants.GameSettings.AnisotropicFiltering.ToString(), (int)AnisotropicFiltering.Disable);
+            QualitySettings.SetQualityLevel(5);
+
+            BuildMenu();
+
+            Assert.Equal(AnisotropicFiltering.Disable, QualitySettings.anisotropicFiltering);
+            Assert.True(_anisotropic.interactable);
+            Assert.Equal(0, _anisotropic.value);
+        }
+
+        [Fact]
+        public void ClosingWithUnsavedChangesAsksAndDiscardingRestoresTheSavedValueAndCloses()
+        {
+            BuildMenu();
+            _manager.Open();
+            _slider.value = 1.5f;
+
+            _close.onClick.Invoke();
+            Assert.True(_popup.activeSelf);
+            Assert.True(_panel.activeSelf);
+            _manager.ResetToSaved();
+
+            Assert.Equal(1f, _slider.value);
+            Assert.False(_popup.activeSelf);
+            Assert.False(_panel.activeSelf);
+        }
+
+        [Fact]
+        public void SavingFromTheApplyPopupWritesTheChangeForItsListenersAndCloses()
+        {
+            var crosshair = new GameObject("Crosshair").AddComponent<UICrosshairSizeController>();
+            BuildMenu();
+            _manager.Open();
+            _slider.value = 1.5f;
+            _close.onClick.Invoke();
+
+            _manager.Save();
+
+            Assert.Equal(1.5f, PlayerPrefs.GetFloat(PlayerPrefConstants.GameSettings.CrosshairSize.ToString()));
+            Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), crosshair.transform.localScale);
+            Assert.False(_panel.activeSelf);
+        }
+
+        [Fact]
+        public void LeaveMatchButtonShowsOnlyInAMatchAndLeavingTakesThePlayerBackToTheHub()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            MatchTests.BootToLobby();
+            BuildMenu();
+            Object.DontDestroyOnLoad(_manager.gameObject);
+            MatchTests.EnterMatchRoom();
+            Assert.False(_leave.activeSelf);
+
+            MatchTests.PlayMatch(MatchTests.AddRival("Rival"));
+            Assert.True(_leave.activeSelf);
+            _manager.Open();
+            _manager.LeaveGame();
+
+            Assert.False(_panel.activeSelf);
+            Assert.True(UnityHost.RunUntil(() => MatchTests.Active == "Lobby", 200));
+            Assert.Equal("Lobby", PhotonNetwork.room.Name);
+            Assert.Single(BestHTTP.SocketIO.Server.ApiServer.Received.Where(e => e.EventName == "LeaveMatchmaking"));
+            Assert.False(_leave.activeSelf);
+        }
+    }
 }
