@@ -5,8 +5,6 @@ using UnityEngine;
 /// </summary>
 public interface IPlayer
 {
-    BaseWeapon Weapon { get; }
-
     Color CurrentTeamColor { get; }
 
     Transform transform { get; }
