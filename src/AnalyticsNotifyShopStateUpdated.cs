@@ -1,5 +1,6 @@
 using Analytics;
 using Analytics.Schemas;
+using Lobby;
 using UnityEngine;
 
 /// <summary>

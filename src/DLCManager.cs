@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Once the user has logged in, asks the title to validate the DLC the platform reports owned
-/// (cloud script PerformDLCValidation); the title grants only those bundles. A grant refreshes
-/// the inventory.
+/// (cloud script PerformDLCValidation), and again when Steam reports a DLC bought; the title grants
+/// only those bundles. A grant refreshes the inventory.
 /// </summary>
 public static class DLCManager
 {
@@ -14,9 +14,11 @@ public static class DLCManager
         IsInitialized = false;
         LoginManager.UserLoginSucceeded -= PerformDLCValidation;
         CloudCodeManager.RunCloudScriptSucceeded -= OnCloudScriptSucceeded;
+        SteamAbstractionLayer.DLCPurchased -= OnDLCPurchased;
 
         LoginManager.UserLoginSucceeded += PerformDLCValidation;
         CloudCodeManager.RunCloudScriptSucceeded += OnCloudScriptSucceeded;
+        SteamAbstractionLayer.DLCPurchased += OnDLCPurchased;
     }
 
     /// <summary>
@@ -25,6 +27,11 @@ public static class DLCManager
     public static void PerformDLCValidation(string notUsed = null)
     {
         CloudCodeManager.RunCloudScript(Enums.CloudCodeFunctionNames.PerformDLCValidation, null);
+    }
+
+    private static void OnDLCPurchased(BundleProfile bundle)
+    {
+        PerformDLCValidation();
     }
 
     private static void OnCloudScriptSucceeded(Enums.CloudCodeFunctionNames function, string json)

@@ -29,6 +29,7 @@ public class UIFeaturedDLC : MonoBehaviour
     private void Start()
     {
         _button.onClick.AddListener(OnClick);
+        Display(ProfileManager.Instance.GetFeaturedDLC());
         // These handlers live on static events, so they must be removed in OnDestroy or the
         // destroyed component stays subscribed.
         SteamAbstractionLayer.DLCPurchased += OnDLCPurchased;

@@ -99,12 +99,14 @@ public static class UserManager
         _userDataProxy.CustomReadOnlyDataFetchSucceeded -= OnReadOnlyDataFetched;
         _userDataProxy.CustomDataFetchSucceeded -= OnCustomDataFetched;
         _userDataProxy.DisplayNameUpdateSucceeded -= OnDisplayNameUpdated;
+        LoginManager.AddUsernamePasswordSucceeded -= OnEmailLinked;
 
         LoginManager.UserLoginSucceeded += FetchUserProperties;
         _userDataProxy.UserInfoFetchSucceeded += OnUserInfoFetched;
         _userDataProxy.CustomReadOnlyDataFetchSucceeded += OnReadOnlyDataFetched;
         _userDataProxy.CustomDataFetchSucceeded += OnCustomDataFetched;
         _userDataProxy.DisplayNameUpdateSucceeded += OnDisplayNameUpdated;
+        LoginManager.AddUsernamePasswordSucceeded += OnEmailLinked;
     }
 
     private static void FetchUserProperties(string playFabId)
@@ -165,6 +167,14 @@ public static class UserManager
     private static void OnDisplayNameUpdated(string displayName)
     {
         CurrentUser.GamerTag = displayName;
+    }
+
+    /// <summary>
+    /// An email and password linked to the account make it universal.
+    /// </summary>
+    private static void OnEmailLinked()
+    {
+        CurrentUser.HasUniversalAccount = true;
     }
 
     /// <summary>

@@ -110,7 +110,7 @@ namespace PlayFab
         public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
         /// <summary>Receipts the store stand-in issued (receipt text, as the client sends it → product id). Only these validate, each once.</summary>
         public static readonly Dictionary<string, string> IssuedReceipts = new Dictionary<string, string>();
-        /// <summary>Asked with a DLC app id (decimal) by PerformDLCValidation; the Steam stand-in answers. Default: owns nothing.</summary>
+        /// <summary>Asked with a DLC app id (decimal) by PerformDLCValidation. Default: the Steam stand-in answers (it owns nothing unless a test's own call bought it).</summary>
         public static Func<string, bool> IsDlcOwned;
         /// <summary>Set by a test to make every login fail with this error, as an outage would.</summary>
         public static PlayFabErrorCode? RefuseLoginsWith;
@@ -167,7 +167,7 @@ namespace PlayFab
             HackerReports.Clear();
             EmptyLobbyNotifications.Clear();
             RecoveryEmailsSent.Clear();
-            IsDlcOwned = appId => false;
+            IsDlcOwned = appId => Steamworks.SteamOwnership.IsOwned(uint.Parse(appId));
             SteamIdForTicket = ticket => null;
             RefuseLoginsWith = null;
             _lastPlayerNumber = 0;

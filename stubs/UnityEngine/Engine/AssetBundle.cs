@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's WWW (downloads) and AssetBundle. A download reads a local file (a file:// URL);
+// Stand-in for UnityEngine's WWW (downloads and posts) and AssetBundle. A download reads a local file (a file:// URL);
 // any other host cannot be reached, so its download ends with an error, as offline. A bundle is this stand-in's
 // own container, one JSON file: {"assets": {"name": asset, ...}} where an asset is written as in Resources (see
 // AssetJson), or {"text": "..."} for a TextAsset, or {"type": "UnityEngine.AudioClip"} for a blank piece of art.
@@ -31,6 +31,11 @@ namespace UnityEngine
             {
                 _bytes = File.ReadAllBytes(uri.LocalPath);
             }
+        }
+
+        /// <summary>Posts the data with the headers; only a local file URL can be reached, whose content is the answer.</summary>
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url)
+        {
         }
 
         public string url { get; }

@@ -1,0 +1,8 @@
+/// <summary>
+/// The tabs of the equipment menu.
+/// </summary>
+public enum UIEquipmentTab
+{
+    Inventory,
+    ItemShop
+}
