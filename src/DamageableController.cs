@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Takes the hits its sections receive and raises Damaged on the owner's copy (sent there by RPC
-/// from the client whose projectile hit). Hits count only after Init, and never while disabled.
+/// from the client whose projectile hit). The owner counts hits only after Init, and none while
+/// disabled.
 /// </summary>
 public class DamageableController : Photon.MonoBehaviour
 {
@@ -34,11 +35,6 @@ public class DamageableController : Photon.MonoBehaviour
 
     public void TakeDamage(float damage, PhotonPlayer damager, Vector3 hitPoint)
     {
-        if (!_isInitialized || !enabled)
-        {
-            return;
-        }
-
         if (!PhotonNetwork.inRoom || photonView.isMine)
         {
             DamagedRPC(damage, damager, hitPoint);
@@ -52,7 +48,7 @@ public class DamageableController : Photon.MonoBehaviour
     [PunRPC]
     private void DamagedRPC(float damage, PhotonPlayer damager, Vector3 hitPoint)
     {
-        if (Damaged != null)
+        if (_isInitialized && enabled && Damaged != null)
         {
             Damaged(damage, damager, hitPoint);
         }

@@ -25,6 +25,14 @@ public abstract class EquipmentController : MonoBehaviour
     }
 
     /// <summary>
+    /// Puts on the loadout of the player whose model this is; a model that is handed its loadout
+    /// has nothing to do here.
+    /// </summary>
+    public virtual void Init()
+    {
+    }
+
+    /// <summary>
     /// Applies the whole loadout again; a slot whose type the loadout leaves empty is cleared.
     /// </summary>
     protected void Set()

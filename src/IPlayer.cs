@@ -5,6 +5,8 @@ using UnityEngine;
 /// </summary>
 public interface IPlayer
 {
+    BaseWeapon Weapon { get; }
+
     Color CurrentTeamColor { get; }
 
     Transform transform { get; }

@@ -13,9 +13,9 @@ public class RespawnOnDeathController : OnDeathController {
 
 	/// <summary>
 	/// Runs on every client when the respawn RPC arrives. The owner's snail loses its controls
-	/// while its camera zooms out; it is then moved to a spawn point of its team with full health,
-	/// and gets its controls back once the camera has zoomed in. Every copy stays invincible for a
-	/// while from the moment it is alive again.
+	/// while its camera zooms out; it is then moved to a spawn point of its team, and once the
+	/// camera has zoomed back in it gets full health and its controls. Every copy stays
+	/// invincible for a while from the moment it is alive again.
 	/// </summary>
 	protected override void RemoteRespawn() {
 		StartCoroutine(RespawnRoutine());
@@ -24,20 +24,23 @@ public class RespawnOnDeathController : OnDeathController {
 	private IEnumerator RespawnRoutine() {
 		if (photonView.isMine) {
 			_snail.DisableControls();
+			bool zoomed = false;
 			if (_snail.Cam != null) {
-				bool zoomedOut = false;
-				_snail.Cam.DeathCam(() => zoomedOut = true);
-				yield return new WaitUntil(() => zoomedOut);
+				_snail.Cam.DeathCam(() => zoomed = true);
+				yield return new WaitUntil(() => zoomed);
 			}
 			MoveToSpawnPoint();
-			_health.ResetHealth();
 			if (_snail.Cam != null) {
-				_snail.Cam.CancelDeathCam(_snail.EnableControls);
-			} else {
-				_snail.EnableControls();
+				zoomed = false;
+				_snail.Cam.CancelDeathCam(() => zoomed = true);
+				yield return new WaitUntil(() => zoomed);
 			}
+			_health.ResetHealth();
+			_snail.EnableControls();
 		}
-		yield return new WaitWhile(() => _health.IsDead);
+		while (_health.IsDead) {
+			yield return null;
+		}
 		_damageable.enabled = false;
 		yield return new WaitForSeconds(_invincibilityDuration);
 		_damageable.enabled = true;
