@@ -290,6 +290,7 @@ namespace Game.Tests
             PhotonPlayer rival = AddRival("Rival");
             PlayMatch(rival);
             Team blue = TeamManager.Instance.Teams[0], red = TeamManager.Instance.Teams[1];
+            Assert.Equal("0", Text(Hud, "AllyScore"));
 
             Hit(Me, rival, 12.2f, false);
             Hit(Me, rival, 4f, true);
