@@ -33,10 +33,9 @@ namespace Game.Tests
             return PhotonServer.Sent.Where(m => m.Name == name).ToList();
         }
 
-        private static T Add<T>(string name, Vector3 position, string layer = "Default") where T : Component
+        private static T Add<T>(string name, Vector3 position) where T : Component
         {
             var go = new GameObject(name);
-            go.layer = LayerMask.NameToLayer(layer);
             go.transform.position = position;
             return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
@@ -83,10 +82,10 @@ namespace Game.Tests
             UnityHost.RunFrames(10);
         }
 
-        private static void Press(SkyVuInput.Options button, int frames = 2)
+        private static void Press(SkyVuInput.Options button)
         {
             Input.SetButton((int)button, true);
-            UnityHost.RunFrames(frames);
+            UnityHost.RunFrames(2);
             Input.SetButton((int)button, false);
             UnityHost.RunFrames(1);
         }
@@ -116,9 +115,10 @@ namespace Game.Tests
             Assert.NotNull(mine.Cam);
             Assert.IsType<CannonWeapon>(mine.Weapon);
             Assert.Equal("weapon_cannon", mine.Weapon.Profile.GameItemId);
+            Assert.True(UITouchControlsManager.Instance.transform.Find("FireButton").gameObject.activeSelf);
             Assert.Same(mine, IdManager.GetPlayer(Me));
-            Assert.Equal("100", GameModeUIManager.Instance.LocalHealthBar.transform.Find("Value").GetComponent<TextMeshProUGUI>().text);
-            Assert.Equal("6", GameModeUIManager.Instance.WeaponDisplay.transform.Find("ShotsRemaining").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("100", Text("HealthBar/Value"));
+            Assert.Equal("6", Text("WeaponDisplay/ShotsRemaining"));
 
             Assert.Equal("RemotePlayer_Rival", theirs.gameObject.name);
             Assert.Equal(LayerMask.NameToLayer("Enemy"), theirs.gameObject.layer);
@@ -145,6 +145,7 @@ namespace Game.Tests
             Input.SetAxis((int)SkyVuInput.Options.Vertical, 1f);
             UnityHost.RunFrames(20);
             Input.SetAxis((int)SkyVuInput.Options.Vertical, 0f);
+            Assert.True(GameModeUIManager.Accuracy < 0.5f);
             Input.SetAxis((int)SkyVuInput.Options.Horizontal, 1f);
             UnityHost.RunFrames(10);
             Input.SetAxis((int)SkyVuInput.Options.Horizontal, 0f);
@@ -158,7 +159,7 @@ namespace Game.Tests
             Input.SetButton((int)SkyVuInput.Options.Jump, false);
             Assert.True(mine.transform.position.y > ground + 0.5f);
             Assert.True(UnityHost.RunUntil(() => Mathf.Abs(mine.transform.position.y - ground) < 0.05f, 100));
-            UnityHost.RunFrames(10);
+            Assert.True(UnityHost.RunUntil(() => GameModeUIManager.Accuracy == 1f, 40));
 
             Assert.Equal(mine.transform.position, (Vector3)PhotonServer.LastSerialized(mine.photonView.viewID)[1]);
             var sent = new Vector3(4f, 0.5f, 21f);
@@ -175,29 +176,24 @@ namespace Game.Tests
                 return;
             }
             EnterBattle();
-            Transform display = GameModeUIManager.Instance.WeaponDisplay.transform;
             GameObject cantFire = GameModeUIManager.Instance.ReloadTimer.transform.Find("CantFire").gameObject;
 
-            Input.SetButton((int)SkyVuInput.Options.Fire, true);
-            UnityHost.RunFrames(2);
-            Input.SetButton((int)SkyVuInput.Options.Fire, false);
+            Press(SkyVuInput.Options.Fire);
             Assert.Single(PhotonServer.Sent, m => m.Kind == "Instantiate" && m.Name == "CannonBall");
-            Assert.Equal("5", display.Find("ShotsRemaining").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("5", Text("WeaponDisplay/ShotsRemaining"));
 
-            Input.SetButton((int)SkyVuInput.Options.Reload, true);
-            UnityHost.RunFrames(2);
-            Input.SetButton((int)SkyVuInput.Options.Reload, false);
+            Press(SkyVuInput.Options.Reload);
             Assert.True(cantFire.activeSelf);
             Assert.True(UnityHost.RunUntil(() => !cantFire.activeSelf, 60));
-            Assert.Equal("6", display.Find("ShotsRemaining").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("6", Text("WeaponDisplay/ShotsRemaining"));
 
             Input.SetButton((int)SkyVuInput.Options.Fire, true);
             Assert.True(UnityHost.RunUntil(() => cantFire.activeSelf, 200));
             Input.SetButton((int)SkyVuInput.Options.Fire, false);
             Assert.Equal(7, PhotonServer.Sent.Count(m => m.Kind == "Instantiate" && m.Name == "CannonBall"));
-            Assert.Equal("0", display.Find("ShotsRemaining").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("0", Text("WeaponDisplay/ShotsRemaining"));
             Assert.True(UnityHost.RunUntil(() => !cantFire.activeSelf, 60));
-            Assert.Equal("6", display.Find("ShotsRemaining").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("6", Text("WeaponDisplay/ShotsRemaining"));
         }
 
         [Fact]
@@ -273,6 +269,7 @@ namespace Game.Tests
             Assert.True(GameModeUIManager.Instance.transform.Find("ScreenFlash").GetComponent<Image>().color.a > 0f);
             Assert.Equal(1, GameModeUIManager.Instance.HitIndicator.transform.childCount);
             Assert.Equal(30f, Sent("DisplayDamageByDamager").Single().Parameters[0]);
+            Assert.Equal(30, Sent("RpcRecordHit").Single().Parameters[2]);
 
             PhotonServer.SendRpc(rival, mine.photonView.viewID, "DamagedRPC", 500f, rival, hitPoint);
             UnityHost.RunFrames(1);
