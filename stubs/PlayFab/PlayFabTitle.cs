@@ -114,7 +114,7 @@ namespace PlayFab
         public static Func<string, bool> IsDlcOwned;
         /// <summary>Set by a test to make every login fail with this error, as an outage would.</summary>
         public static PlayFabErrorCode? RefuseLoginsWith;
-        /// <summary>Asked with a Steam auth ticket by LoginWithSteam: the Steam id it belongs to, or null. Default: no Steam user.</summary>
+        /// <summary>Asked with a Steam auth ticket by LoginWithSteam: the Steam id it belongs to, or null. Default: the user of a ticket that the Steam stand-in issued.</summary>
         public static Func<string, string> SteamIdForTicket;
         public static readonly List<HackerReport> HackerReports = new List<HackerReport>();
         /// <summary>PlayFabIds of the players that ran SendEmptyLobbyNotification.</summary>
@@ -168,7 +168,7 @@ namespace PlayFab
             EmptyLobbyNotifications.Clear();
             RecoveryEmailsSent.Clear();
             IsDlcOwned = appId => false;
-            SteamIdForTicket = ticket => null;
+            SteamIdForTicket = ticket => Steamworks.SteamAuthTickets.TryAuthenticate(ticket, out ulong steamId) ? steamId.ToString() : null;
             RefuseLoginsWith = null;
             _lastPlayerNumber = 0;
             _lastInstanceNumber = 0;

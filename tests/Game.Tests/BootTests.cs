@@ -43,6 +43,30 @@ namespace Game.Tests
             Assert.True(LoginManager.IsLoggedIn);
             Assert.Equal("DeviceID", PlayerPrefs.GetString("LastLoginMethod"));
             Assert.Equal("Lobby", PhotonNetwork.room.Name);
+            Assert.True(APIConnectionManager.LoggedIn);
+        }
+
+        [Fact]
+        public void AfterTheBootRoomsAreLeftCreatedAndJoined()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            RunBoot();
+            PhotonConnectionManager rooms = PhotonConnectionManager.Instance;
+            string seen = null;
+            rooms.LeftRoom += () => seen = "left";
+            rooms.CreatedRoom += room => seen = "created " + room.Name;
+            rooms.JoinedRoom += room => seen = "joined " + room.Name;
+
+            rooms.LeaveRoom();
+            Assert.True(UnityHost.RunUntil(() => seen == "left", 50));
+            rooms.CreateRoom(new Room("Practice", new RoomOptions { MaxPlayers = 4 }));
+            Assert.True(UnityHost.RunUntil(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name == "Practice", 50));
+            PhotonServer.CreateRoom("Arena");
+            rooms.JoinRoom("Arena");
+            Assert.True(UnityHost.RunUntil(() => seen == "joined Arena", 50));
         }
 
         [Fact]
