@@ -44,7 +44,7 @@ namespace Analytics
             _serviceId = serviceId;
             _koDeltaDnaAPI.getUserID = GetUserId;
             _koDeltaDnaAPI.enabled = true;
-            KoAnalytics.SetProfileAttribute(UserAttributes.UniqueId, _serviceId);
+            KoAnalytics.SetProfileAttribute(UserAttributes.UserID, _serviceId);
 
             RecordLoggedIn();
         }

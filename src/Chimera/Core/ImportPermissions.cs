@@ -14,8 +14,7 @@ namespace Chimera.Core
     }
 
     /// <summary>
-    /// The framework systems a module uses. With KoSaveSystem_Save the loader registers the module
-    /// (an ISavableSystem) with the save system; with KoSaveSystem_Load it loads it from the last save.
+    /// The framework systems a module declares that it uses.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ImportPermissionsAttribute : Attribute

@@ -11,9 +11,7 @@ namespace Chimera.Core
     /// Loads the modules from the lowest priority up. It is made when the first GameObject module is
     /// enabled, and then constructs every plain-object module (each KoNonBehaviourSingletonModule class
     /// that supports this platform) to load with it; a GameObject module enabled later is loaded then.
-    /// When nothing is left to load, "loader|LOADING_COMPLETE" is dispatched. A module with
-    /// ImportPermissions for KoSaveSystem is registered with the save system and loaded from it once
-    /// its own load has succeeded.
+    /// When nothing is left to load, "loader|LOADING_COMPLETE" is dispatched.
     /// </summary>
     public class KoModuleLoader : MonoBehaviour
     {
@@ -169,30 +167,9 @@ namespace Chimera.Core
 
             context.isDone = true;
             _modulesLoading--;
-            if (context.isSuccessful)
-            {
-                ImportSaveSystem(pending.module);
-            }
-            else
+            if (!context.isSuccessful)
             {
                 KoLogger.LogError("Loader", "The module " + ModuleName(pending.module) + " failed to load");
-            }
-        }
-
-        private static void ImportSaveSystem(object module)
-        {
-            var permissions = module.GetType().GetCustomAttribute<ImportPermissionsAttribute>();
-            var savable = module as ISavableSystem;
-            if (permissions != null && savable != null && KoSaveSystem.exists)
-            {
-                if ((permissions.flags & ImportFlags.KoSaveSystem_Save) != 0)
-                {
-                    KoSaveSystem.instance.RegisterSystem(savable);
-                }
-                if ((permissions.flags & ImportFlags.KoSaveSystem_Load) != 0)
-                {
-                    savable.Load(KoSaveSystem.instance.lastLoadingContext);
-                }
             }
         }
 

@@ -90,6 +90,11 @@ namespace Chimera.Unity.LiveOps
             // The heartbeat starts at load even with nothing queued. EnqueueLetterWithExtraData
             // only restarts it if it has stopped.
             StartCoroutine(Heartbeat());
+            if (KoSaveSystem.exists)
+            {
+                KoSaveSystem.instance.RegisterSystem(this);
+                ((ISavableSystem)this).Load(KoSaveSystem.instance.lastLoadingContext);
+            }
             context.isSuccessful = true;
             yield break;
         }
