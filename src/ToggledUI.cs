@@ -11,6 +11,8 @@ public class ToggledUI : MonoBehaviour
     protected bool _closesOthersOnOpen = true;
     [SerializeField]
     private GameObject _content = null;
+    [SerializeField]
+    private bool _unlocksCursor = false;
 
     private IToggleVerifiable _verifier;
 
@@ -18,6 +20,14 @@ public class ToggledUI : MonoBehaviour
     public event Action<ToggledUI> Hidden;
 
     public bool IsShown { get; set; }
+
+    /// <summary>
+    /// Whether the panel needs the cursor free (a menu) rather than leaving play's input to the game.
+    /// </summary>
+    public bool UnlocksCursor
+    {
+        get { return _unlocksCursor; }
+    }
 
     public bool ClosesOthersOnOpen
     {

@@ -6,7 +6,6 @@ using System.Linq;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine.SceneManagement;
-using Constants.SceneNames;
 
 /// <summary>
 /// Battle chat: trims and limits input, rate limits and repeat checks for non-admins, and relays
