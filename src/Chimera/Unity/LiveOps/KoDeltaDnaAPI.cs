@@ -274,7 +274,7 @@ namespace Chimera.Unity.LiveOps
 		{
             // Purchases require the main project to have started, even when only extra projects
             // send transactions.
-            if (mainAPI.HasStarted)
+            if (mainAPI != null && mainAPI.HasStarted)
             {
                 // Only purchase revenue events are recorded. Other kinds still return Queued.
                 if (purchaseEvent.kind == KoRevenueEvent.Kind.Purchase)
