@@ -1,4 +1,20 @@
 // Namespaces that files name in `using` lines with nothing used from them.
+namespace SkyVuEngine.Utils
+{
+}
+
+namespace Hats
+{
+}
+
+namespace CustomCharacters
+{
+}
+
+namespace Snails.GameData.Player
+{
+}
+
 namespace Then.Match
 {
 }
