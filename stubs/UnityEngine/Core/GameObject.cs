@@ -143,7 +143,6 @@ namespace UnityEngine
             }
             var component = (Component)Activator.CreateInstance(componentType, true);
             component.gameObject = this;
-            component.name = name;
             if (component is Transform newTransform && Components.Count > 0)
             {
                 if (Components[0].GetType() != typeof(Transform))
@@ -281,6 +280,23 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
+
+        /// <summary>A component's name is its object's, as in Unity.</summary>
+        public override string name
+        {
+            get { return gameObject == null ? base.name : gameObject.name; }
+            set
+            {
+                if (gameObject == null)
+                {
+                    base.name = value;
+                }
+                else
+                {
+                    gameObject.name = value;
+                }
+            }
+        }
 
         public Transform transform
         {

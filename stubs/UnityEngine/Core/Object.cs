@@ -13,7 +13,7 @@ namespace UnityEngine
         internal bool _destroyed;
         private string _name = "";
 
-        public string name
+        public virtual string name
         {
             get { return _name; }
             set { _name = value ?? ""; }
