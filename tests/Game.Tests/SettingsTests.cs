@@ -261,6 +261,138 @@ namespace Game.Tests
         }
     }
 
+    public class SharedUiTests : TestWorld
+    {
+        public override void Dispose()
+        {
+            foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+            {
+                Object.Destroy(go);
+            }
+            UnityHost.RunFrame();
+            base.Dispose();
+        }
+
+        private static Transform Touch(string control)
+        {
+            return UITouchControlsManager.Instance.transform.Find(control);
+        }
+
+        [Fact]
+        public void ControlsPanelOpensTheGamesControlMapperAndClosingItSavesTheMaps()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            MatchTests.BootToLobby();
+            var restore = new GameObject("RestoreDefaults");
+            var panel = new GameObject("Controls");
+            panel.SetActive(false);
+            SetField(panel.AddComponent<InputMapperController>(), "_restoreDefaultsButton", restore);
+
+            panel.SetActive(true);
+            Assert.True(Snails.GameManager.Instance.ControlMapper.isOpen);
+            Assert.False(restore.activeSelf);
+            panel.SetActive(false);
+
+            Assert.False(Snails.GameManager.Instance.ControlMapper.isOpen);
+            Assert.True(restore.activeSelf);
+            Assert.True(PlayerPrefs.HasKey("RewiredSaveData|playerName=" + Rewired.ReInput.players.GetPlayer(0).name + "|dataType=ControllerMap|controllerType=Keyboard"));
+        }
+
+        [Fact]
+        public void TouchControlsShowTheStatesSetAndTheHubFireButtonFollowsTheLoadout()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            MatchTests.BootToLobby();
+            UITouchControlsManager touch = UITouchControlsManager.Instance;
+
+            touch.SetState(UITouchControlsState.Matchmaking);
+            Assert.True(Touch("MoveStick").gameObject.activeSelf && Touch("JumpButton").gameObject.activeSelf);
+            Assert.False(Touch("FireButton").gameObject.activeSelf);
+            touch.SetState(UITouchControlsState.Lobby);
+            Assert.True(Touch("FireButton").gameObject.activeSelf);
+
+            EquipmentManager.Loadout.TryUnset(EquipmentManager.Loadout.LobbyWeapon, true);
+            Assert.False(Touch("FireButton").gameObject.activeSelf);
+            touch.SetState(UITouchControlsState.Disabled);
+            Assert.False(Touch("MoveStick").gameObject.activeSelf || Touch("JumpButton").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void EachConfirmPopupRunsTheChosenCallbackAndCloses()
+        {
+            var chosen = new List<string>();
+            void Click(string button)
+            {
+                Object.FindObjectOfType<UIConfirmMenu>().transform.Find(button).GetComponent<Button>().onClick.Invoke();
+                UnityHost.RunFrame();
+                Assert.Null(Object.FindObjectOfType<UIConfirmMenu>());
+            }
+
+            UIConfirmMenu.CreateTwoOptionsPopup("Buy?", () => chosen.Add("buy"), () => chosen.Add("keep"));
+            Assert.Equal("OK", Object.FindObjectOfType<UIConfirmMenu>().transform.Find("AcceptButton/Text").GetComponent<TextMeshProUGUI>().text);
+            Click("DenyButton");
+            UIConfirmMenu.CreateErrorPopup("Failed", () => chosen.Add("error"));
+            Assert.Equal("PopupCanvas", Object.FindObjectOfType<UIConfirmMenu>().transform.parent.name);
+            Click("AcceptButton");
+            GameObject info = UIConfirmMenu.CreateInfoPopup("Saved", () => chosen.Add("info"));
+            Assert.Equal("Saved", info.transform.Find("Message").GetComponent<TextMeshProUGUI>().text);
+            Click("AcceptButton");
+            UIConfirmMenu.CreateThreeOptionsPopup("Leave?", () => chosen.Add("a"), () => chosen.Add("d"), "Save", () => chosen.Add("later"), "Later");
+            Click("AlternateButton");
+
+            Assert.Equal(new[] { "keep", "error", "info", "later" }, chosen);
+        }
+
+        [Fact]
+        public void LoadingRingEmptiesThenFillsTheOtherWayRound()
+        {
+            var image = new GameObject("Ring").AddComponent<Image>();
+            image.fillClockwise = false;
+            SetField(image.gameObject.AddComponent<UILoadingFiller>(), "_image", image);
+
+            UnityHost.RunUntil(() => image.fillAmount < 0.6f, 100);
+            Assert.InRange(image.fillAmount, 0.4f, 0.6f);
+            UnityHost.RunUntil(() => image.fillClockwise, 100);
+            UnityHost.RunFrames(2);
+            Assert.InRange(image.fillAmount, 0.01f, 0.3f);
+            Assert.True(image.fillClockwise);
+        }
+
+        [Fact]
+        public void CloseAppButtonQuits()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            var button = new GameObject("Quit").AddComponent<Button>();
+            button.gameObject.AddComponent<CloseAppButton>();
+
+            button.onClick.Invoke();
+
+            Assert.True(Application.HasQuit);
+        }
+
+        [Fact]
+        public void MasterVolumeSliderSetsTheListenerVolumeWithinZeroToOne()
+        {
+            var slider = new GameObject("MasterVolume").AddComponent<Slider>();
+            slider.maxValue = 2f;
+            slider.onValueChanged.AddListener(slider.gameObject.AddComponent<MasterVolumeSettingUpdater>().UpdateVolume);
+
+            slider.value = 0.25f;
+            Assert.Equal(0.25f, AudioListener.volume);
+            slider.value = 1.5f;
+            Assert.Equal(1f, AudioListener.volume);
+        }
+    }
+
     public class SettingsMenuTests : TestWorld
     {
         private GameObject _popup, _panel, _leave;
