@@ -12,9 +12,8 @@ public class BillboardController : MonoBehaviour
             // The direction points from the camera to the object, so the sprite's forward axis
             // faces away from the camera.
             Quaternion rotation = Quaternion.LookRotation(transform.position - Camera.main.transform.position);
-            // Only the y component is taken from the look rotation, while x, z and w are kept. The
-            // result is not renormalised.
-            transform.rotation = new Quaternion(transform.rotation.x, rotation.y, transform.rotation.z, transform.rotation.w);
+            // Only the yaw is taken from the look rotation; the tilt is kept.
+            transform.rotation = Quaternion.Euler(transform.eulerAngles.x, rotation.eulerAngles.y, transform.eulerAngles.z);
         }
     }
 }

@@ -59,9 +59,7 @@ public class SecurityCameraFollowsSnails : Photon.PunBehaviour, IPunObservable {
     }
 
     private void TrackSnail() {
-        // The direction here runs from the snail to the camera, the opposite of the single-player
-        // camera.
-        Quaternion toRotation = Quaternion.LookRotation(transform.position - _toTrack.position, transform.up);
+        Quaternion toRotation = Quaternion.LookRotation(_toTrack.position - transform.position, transform.up);
         transform.rotation = Quaternion.RotateTowards(transform.rotation, toRotation, _rotateSpeed);
         Vector3 ourEuler = transform.localEulerAngles;
         ourEuler.x = ourEuler.x.ClampAngle(_minAngle.x, _maxAngle.x);

@@ -435,6 +435,115 @@ namespace Game.Tests
             UnityHost.RunFrames(3);
             Assert.Equal("Other", hologramName.text);
             Assert.Equal("Other", Remote(other).transform.Find("LobbyPlayerInfo/Name").GetComponent<TextMeshProUGUI>().text);
+            PhotonServer.RemovePlayer(other);
+            UnityHost.RunFrames(3);
+            Assert.False(hologramName.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void BillboardsTurnToFaceTheCameraFromEverySide()
+        {
+            var cam = Add<Camera>("Camera", new Vector3(0f, 2f, 0f));
+            cam.tag = "MainCamera";
+            var boards = new[] { new Vector3(0f, 2f, 10f), new Vector3(10f, 2f, 0f), new Vector3(0f, 2f, -10f), new Vector3(-7f, 2f, 7f) }
+                .Select(p => Add<BillboardController>("Board", p)).ToList();
+            UnityHost.RunFrames(2);
+            Assert.All(boards, b => Assert.True(Vector3.Angle(b.transform.forward, b.transform.position - cam.transform.position) < 1f));
+        }
+
+        [Fact]
+        public void TheTrajectoryPreviewFindsWhereAShotLandsAndShowsOnlyWhenAsked()
+        {
+            Add<BoxCollider>("Ground", new Vector3(0f, -0.5f, 0f)).size = new Vector3(100f, 1f, 100f);
+            var preview = Add<TrajectoryController>("Preview", new Vector3(0f, 2f, 0f));
+            LineRenderer line = preview.gameObject.AddComponent<LineRenderer>();
+            preview.InitialForce = 10f;
+            preview.SetTargetableLayers(~0);
+            UnityHost.RunFrames(2);
+
+            Assert.True(preview.TargetDetected);
+            Assert.Equal(0f, preview.TargetPosition.y, 2);
+            Assert.Equal(10f * Mathf.Sqrt(2f * 2f / 9.81f), preview.TargetPosition.z, 0);
+            Assert.Equal(preview.TrajectoryPoints.Length, line.positionCount);
+            Assert.False(line.enabled);
+            preview.Displaying = true;
+            UnityHost.RunFrames(1);
+            Assert.True(line.enabled);
+        }
+
+        [Fact]
+        public void AShotDrawsATracerAlongItsFlightThatFadesAway()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            EnterBattle();
+            Press(SkyVuInput.Options.Fire);
+            UnityHost.RunFrames(5);
+            TracerController tracer = Object.FindObjectOfType<TracerController>();
+            LineRenderer line = tracer.GetComponent<LineRenderer>();
+            Assert.True(line.positionCount >= 2);
+            Assert.True(Vector3.Distance(line.GetPosition(0), line.GetPosition(line.positionCount - 1)) > 1f);
+            Assert.True(UnityHost.RunUntil(() => tracer == null, 1000));
+        }
+
+        [Fact]
+        public void TheHudAndWorldHealthBarsFollowHealth()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PhotonPlayer rival = EnterBattle(inLobby: () =>
+            {
+                Transform bar = Resources.Load<GameObject>("Snail").transform.Find("HealthBar");
+                ((RectTransform)bar).sizeDelta = new Vector2(100f, 10f);
+                ((RectTransform)bar.Find("Fill")).sizeDelta = new Vector2(100f, 10f);
+            });
+            SnailController mine = Mine, theirs = Remote(rival);
+
+            PhotonServer.SendRpc(rival, mine.photonView.viewID, "DamagedRPC", 50f, rival, mine.transform.position);
+            UnityHost.RunFrames(1);
+            Image radial = GameModeUIManager.Instance.transform.Find("HealthBar/Fill").GetComponent<Image>();
+            Assert.Equal(0.5f * 0.2398f, radial.fillAmount, 4);
+            Assert.Equal(new Color(1f, 0.8f, 0f, 1f), radial.color);
+
+            RectTransform fill = (RectTransform)theirs.transform.Find("HealthBar/Fill");
+            Assert.Equal(Constants.TeamConstants.OpponentColor, fill.GetComponent<Image>().color);
+            Assert.Equal(100f, fill.sizeDelta.x, 2);
+            PhotonServer.SendSerializedView(rival, theirs.photonView.viewID, 25f, theirs.transform.position, Quaternion.identity, Quaternion.identity, Quaternion.identity);
+            UnityHost.RunFrames(2);
+            Assert.Equal(32.5f, fill.sizeDelta.x, 2);
+        }
+
+        [Fact]
+        public void SecurityCamerasTurnToFollowTheSnails()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            SecurityCameraFollowsLocalSnail local = null;
+            SecurityCameraFollowsSnails shared = null;
+            EnterBattle(() =>
+            {
+                local = Add<SecurityCameraFollowsLocalSnail>("LocalCam", new Vector3(10f, 5f, 0f));
+                shared = Add<SecurityCameraFollowsSnails>("SharedCam", new Vector3(-10f, 5f, 10f));
+                foreach (MonoBehaviour cam in new MonoBehaviour[] { local, shared })
+                {
+                    SetField(cam, "_minAngle", new Vector2(-90f, -180f));
+                    SetField(cam, "_maxAngle", new Vector2(90f, 180f));
+                    SetField(cam, "_rotateSpeed", 180f);
+                }
+                SetField(shared, "_minTrackTime", 0.1f);
+                SetField(shared, "_maxTrackTime", 0.2f);
+            });
+            System.Func<Component, Transform, float> offAim = (cam, target) => Vector3.Angle(cam.transform.forward, target.position - cam.transform.position);
+
+            Assert.True(UnityHost.RunUntil(() => offAim(local, Mine.transform) < 1f, 200));
+            SnailController[] snails = Object.FindObjectsOfType<SnailController>();
+            Assert.True(UnityHost.RunUntil(() => snails.Any(s => offAim(shared, s.transform) < 1f), 400));
         }
     }
 }
