@@ -417,7 +417,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void InventoryListsOwnedItemsButNotCoinPacksSortsByTheChosenTypeAndSelectingEquipsThePreview()
+        public void InventoryThroughTheEquipmentMenuListsOwnedItemsSortsPreviewsTheSelectionAndClosingCommitsTheLoadout()
         {
             if (RunInFreshProgram())
             {
@@ -428,25 +428,45 @@ namespace Game.Tests
             TMP_Dropdown sort = Make<TMP_Dropdown>("Sort");
             var types = new List<Constants.ItemType> { Constants.ItemType.weapon, Constants.ItemType.helmet, Constants.ItemType.eyes, Constants.ItemType.tombstone };
             UIEquipmentList list = Build<UIEquipmentList>("List", ("_prefab", Resources.Load<UIEquipmentItem>("GUI/UI_EquipmentItem")), ("_itemFilter", sort), ("_filterOptions", types));
-            UnityHost.RunFrame();
-            ILoadout preview = EquipmentManager.Loadout.Clone();
-            list.Init(preview);
-            var selected = new List<string>();
-            list.ItemSelected += item => selected.Add(item.profile.GameItemId);
+            var model = new GameObject("Preview");
+            model.SetActive(false);
+            PreviewEquipmentController preview = model.AddComponent<PreviewEquipmentController>();
+            SetField(preview, "_weaponContainer", model.transform);
+            SetField(preview, "_tombstoneContainer", model.transform);
+            PrefabEquipmentSlot helmet = Make<PrefabEquipmentSlot>("Helmet", preview), eyes = Make<PrefabEquipmentSlot>("Eyes", preview);
+            SetField(helmet, "_type", Constants.ItemType.helmet);
+            SetField(eyes, "_type", Constants.ItemType.eyes);
+            model.SetActive(true);
+            var texts = new[] { "_title", "_description", "_damage", "_reloadSpeed", "_fireRate", "_ammo" }.Select(field => (field, (object)Make<TextMeshProUGUI>(field)));
+            UIEquipmentDetails details = Build<UIEquipmentDetails>("Details", texts.Append(("_attributes", new GameObject("Attributes"))).ToArray());
+            KeyToggledUI panel = Make<KeyToggledUI>("Equipment");
+            Build<UIEquipmentManager>("EquipmentManager", ("_keyToggledUI", panel), ("_equipmentList", list), ("_preview", preview), ("_details", details),
+                ("_classIcon", Make<Image>("ClassIcon")), ("_className", Make<TextMeshProUGUI>("ClassName")));
+            UnityHost.RunFrames(2);
             UIEquipmentItem[] Rows() => list.GetComponentsInChildren<UIEquipmentItem>().OrderBy(row => row.transform.GetSiblingIndex()).ToArray();
+            UIEquipmentItem Row(string id) => Rows().Single(row => row.profile.GameItemId == id);
 
+            panel.Show();
             Assert.Equal(new[] { "weapon_cannon", "helmet_viking", "eyes_starry", "eyes_googly", "tombstone_basic" }, Rows().Select(row => row.profile.GameItemId));
             Assert.Equal(new[] { true, false, false, false, true }, Rows().Select(row => row.Toggle.isOn));
+            Assert.NotNull(preview.WeaponLoadout.GetComponent<CannonWeapon>());
             sort.value = 3;
             Assert.Equal(new[] { "tombstone_basic", "weapon_cannon", "helmet_viking", "eyes_starry", "eyes_googly" }, Rows().Select(row => row.profile.GameItemId));
 
-            Rows().Single(row => row.profile.GameItemId == "eyes_googly").Toggle.isOn = true;
-            Assert.Equal("eyes_googly", preview.Get(Constants.ItemType.eyes).GameItemId);
-            Rows().Single(row => row.profile.GameItemId == "eyes_starry").Toggle.isOn = true;
-            Assert.Equal("eyes_starry", preview.Get(Constants.ItemType.eyes).GameItemId);
-            Assert.False(Rows().Single(row => row.profile.GameItemId == "eyes_googly").Toggle.isOn);
-            Assert.Equal(new[] { "eyes_googly", "eyes_starry" }, selected);
+            Row("helmet_viking").Toggle.isOn = true;
+            Row("eyes_googly").Toggle.isOn = true;
+            Row("eyes_starry").Toggle.isOn = true;
+            Assert.False(Row("eyes_googly").Toggle.isOn);
+            UnityHost.RunFrame();
+            Assert.StartsWith("VikingHelmet", helmet.GetComponentInChildren<LoadoutController>().name);
+            Assert.StartsWith("StarryEyes", eyes.GetComponentsInChildren<LoadoutController>().Single().name);
             Assert.Equal(ProfileManager.NoEyesProfile, EquipmentManager.Loadout.Get(Constants.ItemType.eyes));
+
+            panel.Hide();
+            Assert.Equal(new[] { "helmet_viking", "eyes_starry" }, new[] { Constants.ItemType.helmet, Constants.ItemType.eyes }.Select(type => EquipmentManager.Loadout.Get(type).GameItemId));
+            Assert.Contains("eyes_starry", EquipmentManager.CurrentLoadout);
+            Assert.Equal(EquipmentManager.CurrentLoadout, PhotonNetwork.player.CustomProperties["CurrentLoadout"]);
+            Assert.True(UnityHost.RunUntil(() => PlayFabTitle.CurrentAccount.Data.TryGetValue("CurrentLoadout", out var saved) && saved.Value == EquipmentManager.CurrentLoadout, 200));
         }
 
         [Fact]
