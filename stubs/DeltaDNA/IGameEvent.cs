@@ -1,3 +1,4 @@
+// DeltaDNA SDK file from the first commit, moved beside the DeltaDNA stand-in that implements it.
 using System.Collections.Generic;
 
 
