@@ -80,16 +80,7 @@ namespace Game.Tests
         /// <summary>Sets a serialized field, as the scene or the inspector would.</summary>
         protected static void SetField(object target, string name, object value)
         {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    field.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, name);
+            Example.BootScene.SetField(target, name, value);
         }
     }
 }
