@@ -23,9 +23,7 @@ namespace Game.Tests
         /// <summary>The game boots to the lobby as a player starts it; the chat joins "general" on the API socket.</summary>
         private static void BootToLobby()
         {
-            UnityHost.RegisterScene(BootScene.Name, BootScene.Build);
-            SceneManager.LoadScene(BootScene.Name);
-            Assert.True(UnityHost.RunUntil(() => SceneManager.GetActiveScene().name == "Lobby" && ChatManager.SubscribedChannels.Contains("general"), 4000));
+            BootToLobby(() => ChatManager.SubscribedChannels.Contains("general"));
         }
 
         private static GameObject Ui(string name, GameObject parent, params Type[] components)

@@ -18,20 +18,7 @@ namespace Game.Tests
         private static void BootToLobby()
         {
             Application.logMessageReceived += (text, stack, type) => Log.Add((text, type));
-            UnityHost.RegisterScene(BootScene.Name, BootScene.Build);
-            SceneManager.LoadScene(BootScene.Name);
-            Assert.True(UnityHost.RunUntil(() => SceneManager.GetActiveScene().name == "Lobby" && EquipmentManager.IsInitialized, 4000));
-        }
-
-        /// <summary>A component on a new object under the parent, as the scene holds it.</summary>
-        private static T Make<T>(string name, Component parent = null) where T : Component
-        {
-            var gameObject = new GameObject(name);
-            if (parent != null)
-            {
-                gameObject.transform.SetParent(parent.transform);
-            }
-            return gameObject.AddComponent<T>();
+            BootToLobby(() => EquipmentManager.IsInitialized);
         }
 
         /// <summary>The component on a new inactive object whose fields are set before it wakes.</summary>
@@ -50,9 +37,9 @@ namespace Game.Tests
 
         private static CurrencyDisplay CurrencyDisplay(Component parent)
         {
-            CurrencyDisplay display = Make<CurrencyDisplay>("Cost", parent);
-            SetField(display, "_currencyAmount", Make<TextMeshProUGUI>("Amount", display));
-            SetField(display, "_currencyIcon", Make<Image>("Icon", display));
+            CurrencyDisplay display = Add<CurrencyDisplay>("Cost", parent);
+            SetField(display, "_currencyAmount", Add<TextMeshProUGUI>("Amount", display));
+            SetField(display, "_currencyIcon", Add<Image>("Icon", display));
             return display;
         }
 
@@ -85,18 +72,18 @@ namespace Game.Tests
                 slot.SetActive(false);
                 UIItemShopItem item = slot.AddComponent<UIItemShopItem>();
                 SetField(item, "_button", slot.AddComponent<Button>());
-                SetField(item, "_titleText", Make<TextMeshProUGUI>("Title", item));
-                SetField(item, "_icon", Make<Image>("Icon", item));
-                SetField(item, "_overlay", Make<Image>("SoldOut", item));
+                SetField(item, "_titleText", Add<TextMeshProUGUI>("Title", item));
+                SetField(item, "_icon", Add<Image>("Icon", item));
+                SetField(item, "_overlay", Add<Image>("SoldOut", item));
                 SetField(item, "_currencyDisplay", CurrencyDisplay(item));
                 slot.SetActive(true);
                 shop.Slots.Add(item);
             }
-            shop.Buy = Make<Button>("Buy");
+            shop.Buy = Add<Button>("Buy");
             shop.Overlay = new GameObject("Processing");
-            shop.Popup = Build<UIPurchaseItemPopup>("PurchasePopup", ("_titleText", Make<TextMeshProUGUI>("Title")), ("_icon", Make<Image>("Icon")),
-                ("_typeIcon", Make<Image>("TypeIcon")), ("_description", Make<TextMeshProUGUI>("Description")), ("_buyButton", shop.Buy),
-                ("_overlay", shop.Overlay), ("_closeButtons", new[] { Make<Button>("Close") }), ("_costDisplay", CurrencyDisplay(shop.Buy)));
+            shop.Popup = Build<UIPurchaseItemPopup>("PurchasePopup", ("_titleText", Add<TextMeshProUGUI>("Title")), ("_icon", Add<Image>("Icon")),
+                ("_typeIcon", Add<Image>("TypeIcon")), ("_description", Add<TextMeshProUGUI>("Description")), ("_buyButton", shop.Buy),
+                ("_overlay", shop.Overlay), ("_closeButtons", new[] { Add<Button>("Close") }), ("_costDisplay", CurrencyDisplay(shop.Buy)));
             shop.Popup.gameObject.SetActive(false);
             shop.Manager = Build<UIItemShopManager>("ItemShop", ("_storeId", "ItemShop"), ("_purchaseItemPopup", shop.Popup), ("_shopItems", shop.Slots));
             return shop;
@@ -205,7 +192,7 @@ namespace Game.Tests
                 wallet.SetActive(true);
                 balances[currency.ToString()] = display.GetComponentInChildren<TextMeshProUGUI>();
             }
-            Image badge = Make<Image>("Badge");
+            Image badge = Add<Image>("Badge");
             Build<UICanAffordShopItemGraphic>("ShopButton", ("_storeId", "ItemShop"), ("_canAffordImage", badge));
             badge.enabled = false;
             StoreManager.FetchStore("ItemShop");
@@ -234,7 +221,7 @@ namespace Game.Tests
             BootToLobby();
             var spinner = new GameObject("Spinner");
             Transform container = new GameObject("Plates").transform;
-            Build<UINewsDisplay>("News", ("_toggledUI", Make<ToggledUI>("NewsPanel")), ("_newsPlatePrefab", Resources.Load<UINewsPlate>("GUI/UI_NewsPlate")),
+            Build<UINewsDisplay>("News", ("_toggledUI", Add<ToggledUI>("NewsPanel")), ("_newsPlatePrefab", Resources.Load<UINewsPlate>("GUI/UI_NewsPlate")),
                 ("_loadingSpinner", spinner), ("_container", container));
             Assert.True(spinner.activeSelf);
             Assert.True(UnityHost.RunUntil(() => !spinner.activeSelf, 20));
@@ -252,8 +239,8 @@ namespace Game.Tests
 
         private static UITwinFieldsValidator TwinFields(string name, out TMP_InputField field, out TMP_InputField confirm)
         {
-            field = Make<TMP_InputField>(name);
-            confirm = Make<TMP_InputField>(name + "Confirm");
+            field = Add<TMP_InputField>(name);
+            confirm = Add<TMP_InputField>(name + "Confirm");
             return Build<UITwinFieldsValidator>(name + "Validator", ("_field", field), ("_confirmField", confirm));
         }
 
@@ -265,8 +252,8 @@ namespace Game.Tests
                 return;
             }
             BootToLobby();
-            Button register = Make<Button>("Register"), createAccount = Make<Button>("CreateAccount");
-            Toggle terms = Make<Toggle>("Terms"), optIn = Make<Toggle>("OptIn");
+            Button register = Add<Button>("Register"), createAccount = Add<Button>("CreateAccount");
+            Toggle terms = Add<Toggle>("Terms"), optIn = Add<Toggle>("OptIn");
             var confirmPopup = new GameObject("Confirm");
             confirmPopup.SetActive(false);
             var popup = new GameObject("Registration");
@@ -278,10 +265,10 @@ namespace Game.Tests
             SetField(registration, "_termsToggle", terms);
             SetField(registration, "_emailOptInToggle", optIn);
             SetField(registration, "_registerButton", register);
-            SetField(registration, "_errorText", Make<TextMeshProUGUI>("Error"));
+            SetField(registration, "_errorText", Add<TextMeshProUGUI>("Error"));
             SetField(registration, "_confirmPopup", confirmPopup);
-            SetField(registration, "_confirmButton", Make<Button>("ConfirmOk"));
-            SetField(registration, "_closeButton", Make<Button>("Close"));
+            SetField(registration, "_confirmButton", Add<Button>("ConfirmOk"));
+            SetField(registration, "_closeButton", Add<Button>("Close"));
             SetField(registration, "_mailChimpSubscriber", Build<MailChimpSubscriber>("MailChimp", ("_apiKey", "0123abcd-us6"), ("_listId", "snails")));
 
             createAccount.onClick.Invoke();
@@ -322,7 +309,7 @@ namespace Game.Tests
                 return;
             }
             BootToLobby();
-            Button logout = Make<Button>("Logout"), confirm = Make<Button>("ConfirmLogout");
+            Button logout = Add<Button>("Logout"), confirm = Add<Button>("ConfirmLogout");
             GameObject confirmPopup = new GameObject("ConfirmPopup"), relaunch = new GameObject("Relaunch"), failed = new GameObject("Failed");
             foreach (GameObject popup in new[] { confirmPopup, relaunch, failed })
             {
@@ -351,12 +338,12 @@ namespace Game.Tests
             }
             PlayFabTitle.AddAccount("other-device", "Speedy");
             BootToLobby();
-            TextMeshProUGUI shownName = Make<TextMeshProUGUI>("Name");
+            TextMeshProUGUI shownName = Add<TextMeshProUGUI>("Name");
             Build<UIDisplayNameController>("DisplayName", ("_displayName", shownName));
-            Button submit = Make<Button>("Submit");
-            InputField input = Make<InputField>("Input");
-            TextMeshProUGUI feedback = Make<TextMeshProUGUI>("Feedback"), submitText = Make<TextMeshProUGUI>("SubmitText");
-            ToggledUI panel = Make<ToggledUI>("NameEntry");
+            Button submit = Add<Button>("Submit");
+            InputField input = Add<InputField>("Input");
+            TextMeshProUGUI feedback = Add<TextMeshProUGUI>("Feedback"), submitText = Add<TextMeshProUGUI>("SubmitText");
+            ToggledUI panel = Add<ToggledUI>("NameEntry");
             panel.gameObject.SetActive(false);
             Build<DisplayNameEntryController>("NameEntryController", ("_button", submit), ("_buttonText", submitText), ("_displayName", input),
                 ("_feedback", feedback), ("_toggledUI", panel));
@@ -425,7 +412,7 @@ namespace Game.Tests
             }
             PlayFabTitle.StarterItems.AddRange(new[] { "helmet_viking", "eyes_googly", "eyes_starry", "iap_gp_small" });
             BootToLobby();
-            TMP_Dropdown sort = Make<TMP_Dropdown>("Sort");
+            TMP_Dropdown sort = Add<TMP_Dropdown>("Sort");
             var types = new List<Constants.ItemType> { Constants.ItemType.weapon, Constants.ItemType.helmet, Constants.ItemType.eyes, Constants.ItemType.tombstone };
             UIEquipmentList list = Build<UIEquipmentList>("List", ("_prefab", Resources.Load<UIEquipmentItem>("GUI/UI_EquipmentItem")), ("_itemFilter", sort), ("_filterOptions", types));
             var model = new GameObject("Preview");
@@ -433,15 +420,15 @@ namespace Game.Tests
             PreviewEquipmentController preview = model.AddComponent<PreviewEquipmentController>();
             SetField(preview, "_weaponContainer", model.transform);
             SetField(preview, "_tombstoneContainer", model.transform);
-            PrefabEquipmentSlot helmet = Make<PrefabEquipmentSlot>("Helmet", preview), eyes = Make<PrefabEquipmentSlot>("Eyes", preview);
+            PrefabEquipmentSlot helmet = Add<PrefabEquipmentSlot>("Helmet", preview), eyes = Add<PrefabEquipmentSlot>("Eyes", preview);
             SetField(helmet, "_type", Constants.ItemType.helmet);
             SetField(eyes, "_type", Constants.ItemType.eyes);
             model.SetActive(true);
-            var texts = new[] { "_title", "_description", "_damage", "_reloadSpeed", "_fireRate", "_ammo" }.Select(field => (field, (object)Make<TextMeshProUGUI>(field)));
+            var texts = new[] { "_title", "_description", "_damage", "_reloadSpeed", "_fireRate", "_ammo" }.Select(field => (field, (object)Add<TextMeshProUGUI>(field)));
             UIEquipmentDetails details = Build<UIEquipmentDetails>("Details", texts.Append(("_attributes", new GameObject("Attributes"))).ToArray());
-            KeyToggledUI panel = Make<KeyToggledUI>("Equipment");
+            KeyToggledUI panel = Add<KeyToggledUI>("Equipment");
             Build<UIEquipmentManager>("EquipmentManager", ("_keyToggledUI", panel), ("_equipmentList", list), ("_preview", preview), ("_details", details),
-                ("_classIcon", Make<Image>("ClassIcon")), ("_className", Make<TextMeshProUGUI>("ClassName")));
+                ("_classIcon", Add<Image>("ClassIcon")), ("_className", Add<TextMeshProUGUI>("ClassName")));
             UnityHost.RunFrames(2);
             UIEquipmentItem[] Rows() => list.GetComponentsInChildren<UIEquipmentItem>().OrderBy(row => row.transform.GetSiblingIndex()).ToArray();
             UIEquipmentItem Row(string id) => Rows().Single(row => row.profile.GameItemId == id);
@@ -478,7 +465,7 @@ namespace Game.Tests
             }
             BootToLobby();
             GameObject inventoryTab = new GameObject("InventoryList"), shopTab = new GameObject("ItemShop"), preview = new GameObject("Preview");
-            Button inventoryButton = Make<Button>("InventoryButton"), shopButton = Make<Button>("ShopButton");
+            Button inventoryButton = Add<Button>("InventoryButton"), shopButton = Add<Button>("ShopButton");
             UIEquipmentTabsController tabs = Build<UIEquipmentTabsController>("Tabs", ("_inventoryTabItems", new[] { inventoryTab }), ("_shopTabItems", new[] { shopTab }),
                 ("_inventoryButton", inventoryButton), ("_shopButton", shopButton));
             var switched = new List<UIEquipmentTab>();
@@ -597,19 +584,19 @@ namespace Game.Tests
             var popup = new GameObject(name);
             popup.SetActive(false);
             T component = popup.AddComponent<T>();
-            SetField(component, "_title", Make<TextMeshProUGUI>("Title", component));
-            SetField(component, "_closeButton", Make<Button>("Close", component));
+            SetField(component, "_title", Add<TextMeshProUGUI>("Title", component));
+            SetField(component, "_closeButton", Add<Button>("Close", component));
             return component;
         }
 
         /// <summary>The hub's featured DLC tile with its kit popup and the purchase processing popup.</summary>
         private static FeaturedKit BuildFeaturedKit()
         {
-            var kit = new FeaturedKit { Items = new GameObject("Items").transform, PopupItems = new GameObject("KitItems").transform, Owned = new GameObject("Owned"), Buy = Make<Button>("Buy") };
+            var kit = new FeaturedKit { Items = new GameObject("Items").transform, PopupItems = new GameObject("KitItems").transform, Owned = new GameObject("Owned"), Buy = Add<Button>("Buy") };
             var rowPrefab = Resources.Load<UIFeaturedDLCItem>("GUI/UI_FeaturedDLCItem");
             kit.Popup = Popup<UIPurchaseKitPopup>("KitPopup");
-            SetField(kit.Popup, "_cost", Make<TextMeshProUGUI>("Cost", kit.Popup));
-            SetField(kit.Popup, "_description", Make<TextMeshProUGUI>("Description", kit.Popup));
+            SetField(kit.Popup, "_cost", Add<TextMeshProUGUI>("Cost", kit.Popup));
+            SetField(kit.Popup, "_description", Add<TextMeshProUGUI>("Description", kit.Popup));
             SetField(kit.Popup, "_dlcItemPrefab", rowPrefab);
             SetField(kit.Popup, "_dlcItemContainer", kit.PopupItems);
             SetField(kit.Popup, "_buyButton", kit.Buy);
@@ -619,9 +606,9 @@ namespace Game.Tests
             tile.SetActive(false);
             kit.Tile = tile.AddComponent<UIFeaturedDLC>();
             SetField(kit.Tile, "_button", tile.AddComponent<Button>());
-            SetField(kit.Tile, "_dlcName", Make<TextMeshProUGUI>("Name", kit.Tile));
-            SetField(kit.Tile, "_cost", Make<TextMeshProUGUI>("Cost", kit.Tile));
-            SetField(kit.Tile, "_icon", Make<Image>("Icon", kit.Tile));
+            SetField(kit.Tile, "_dlcName", Add<TextMeshProUGUI>("Name", kit.Tile));
+            SetField(kit.Tile, "_cost", Add<TextMeshProUGUI>("Cost", kit.Tile));
+            SetField(kit.Tile, "_icon", Add<Image>("Icon", kit.Tile));
             SetField(kit.Tile, "_background", tile.AddComponent<Image>());
             SetField(kit.Tile, "_dlcItemPrefab", rowPrefab);
             SetField(kit.Tile, "_dlcItemContainer", kit.Items);

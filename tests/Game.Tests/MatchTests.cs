@@ -45,13 +45,6 @@ namespace Game.Tests
             get { return GameModeUIManager.Instance.MatchEndPopup.transform.Find("Panel"); }
         }
 
-        private static T Add<T>(string name, Transform parent = null) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
         internal static string Text(Transform root, string path)
         {
             return root.Find(path).GetComponent<TextMeshProUGUI>().text;
@@ -98,9 +91,7 @@ namespace Game.Tests
         internal static void BootToLobby()
         {
             RegisterScenes();
-            UnityHost.RegisterScene(BootScene.Name, BootScene.Build);
-            SceneManager.LoadScene(BootScene.Name);
-            Assert.True(UnityHost.RunUntil(() => Active == "Lobby" && BattleButton != null && PhotonNetwork.inRoom, 4000));
+            BootToLobby(() => BattleButton != null && PhotonNetwork.inRoom);
         }
 
         /// <summary>From the hub's battle button into the match room the API server assigns.</summary>

@@ -22,16 +22,6 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        private static T Add<T>(string name, GameObject parent = null) where T : Component
-        {
-            var go = new GameObject(name);
-            if (parent != null)
-            {
-                go.transform.SetParent(parent.transform, false);
-            }
-            return go.GetComponent<T>() ?? go.AddComponent<T>();
-        }
-
         private static AudioSource Source(AudioManager audio, string name)
         {
             return audio.GetComponentsInChildren<AudioSource>().Single(s => s.gameObject.name == name);
@@ -168,7 +158,7 @@ namespace Game.Tests
             var panel = new GameObject("Video");
             UIGameSettingDropdown Dropdown(string name)
             {
-                var dropdown = Add<TMP_Dropdown>(name, panel);
+                var dropdown = Add<TMP_Dropdown>(name, panel.transform);
                 return dropdown.gameObject.AddComponent<UIGameSettingDropdown>();
             }
             UIGameSettingDropdown resolution = Dropdown("Resolution");
@@ -214,14 +204,14 @@ namespace Game.Tests
         public void TabsShowTheSelectedPageWithItsLabelAndIconColour()
         {
             var manager = Add<UITabManager>("Tabs");
-            var label = Add<TextMeshProUGUI>("Label", manager.gameObject);
+            var label = Add<TextMeshProUGUI>("Label", manager);
             UIIconTabHeader Tab(string name)
             {
-                var header = Add<Button>(name, manager.gameObject).gameObject.AddComponent<UIIconTabHeader>();
+                var header = Add<Button>(name, manager).gameObject.AddComponent<UIIconTabHeader>();
                 SetField(header, "_labelText", name);
                 SetField(header, "_content", new GameObject(name + "Page"));
-                SetField(header, "_background", Add<Image>(name + "Background", header.gameObject));
-                SetField(header, "_icon", Add<Image>(name + "Icon", header.gameObject));
+                SetField(header, "_background", Add<Image>(name + "Background", header));
+                SetField(header, "_icon", Add<Image>(name + "Icon", header));
                 return header;
             }
             UIIconTabHeader video = Tab("Video");

@@ -77,6 +77,25 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Boots the game from its boot scene, as a player starts it, and runs until it is in the lobby and ready holds too.</summary>
+        protected static void BootToLobby(Func<bool> ready)
+        {
+            UnityHost.RegisterScene(Example.BootScene.Name, Example.BootScene.Build);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Example.BootScene.Name);
+            Xunit.Assert.True(UnityHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Lobby" && ready(), 4000));
+        }
+
+        /// <summary>A component on a new object under the parent, as the scene holds it.</summary>
+        protected static T Add<T>(string name, Component parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent.transform, false);
+            }
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
         /// <summary>Sets a serialized field, as the scene or the inspector would.</summary>
         protected static void SetField(object target, string name, object value)
         {
