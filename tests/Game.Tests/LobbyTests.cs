@@ -542,6 +542,31 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// On an Android player a test-paid purchase sends Google Play's purchase data to PlayFab, which grants
+        /// the pack's GP once; the inventory is fetched again and the success popup shows.
+        /// </summary>
+        [Fact]
+        public void PaidPurchaseOnAndroidIsValidatedByPlayFabAndGrantsThePackOnce()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            Application.platform = RuntimePlatform.Android;
+            BootToLobby();
+            CoinStore store = BuildCoinStore();
+            UnityEngine.Purchasing.StandInStore.NextPurchaseSucceeds = true;
+
+            store.Buy(1);
+            Assert.True(UnityHost.RunUntil(() => store.Succeeded.activeSelf, 20));
+            UnityHost.RunFrames(10);
+
+            Assert.False(store.Overlay.activeSelf || store.Failed.activeSelf);
+            Assert.Equal(800, Wallet("GP"));
+            Assert.Equal(800, CurrencyManager.GetCurrencyByType(Enums.CurrencyType.GP));
+        }
+
+        /// <summary>
         /// The store answers paid and issues a receipt, but on a desktop player ProcessPurchase has no
         /// platform branch that sends it to PlayFab: nothing is validated or granted, no popup shows,
         /// and the overlay waits for the purchase timeout.

@@ -142,10 +142,8 @@ namespace UnityEngine
 
         public static event LogCallback logMessageReceived;
 
-        public static RuntimePlatform platform
-        {
-            get { return RuntimePlatform.WindowsPlayer; }
-        }
+        /// <summary>A desktop player; a test may set a mobile one to run a platform's branch.</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
 
         public static bool isEditor
         {
