@@ -28,6 +28,8 @@ public class StoreManager : SelfInstantiatingSingleton<StoreManager> {
     }
 
     public static void Init() {
+        ProfileManager.Instance.LoadProfilesCompleted -= Instance._Init;
+        ProfileManager.Instance.LoadProfilesCompleted += Instance._Init;
     }
 
     /// <summary>

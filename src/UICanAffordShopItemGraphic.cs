@@ -15,6 +15,12 @@ public class UICanAffordShopItemGraphic : MonoBehaviour {
     {
         StoreManager.StoreFetchSucceeded += OnStoreFetchSucceeded;
         CurrencyManager.CurrencyChanged += OnCurrencyChanged;
+
+        StoreData store = StoreManager.GetStore(_storeId);
+        if (store != null)
+        {
+            OnStoreFetchSucceeded(_storeId, store);
+        }
     }
 
     private void OnDestroy()

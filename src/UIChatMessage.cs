@@ -17,7 +17,7 @@ public class UIChatMessage : UIBaseComponentController
     [SerializeField]
     private TMP_FontAsset _senderFont = null;
 
-    private const string TAG_REGEX = "<(?:[^>=]|='[^']*'|=\"[^ \"]*\" |=[^ '\"][^\\s>]*)*>";
+    private const string TAG_REGEX = "<(?:[^>=]|='[^']*'|=\"[^\"]*\"|=[^ '\"][^\\s>]*)*>";
     private const string MESSAGE_FORMAT = "<font=\"{0}\"><#{1}>{2}:</color></font> {3}";
 
     private void Awake()

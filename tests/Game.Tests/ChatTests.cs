@@ -146,7 +146,7 @@ namespace Game.Tests
             Assert.Equal("", input.text);
             UnityHost.RunFrames(3);
             BestHTTP.SocketIO.Server.ApiServer.PublishMessage("general", new ChatMessage("ignored", "Troll", "general", troll.PlayFabId, 7, false, false));
-            BestHTTP.SocketIO.Server.ApiServer.PublishMessage("general", new ChatMessage("<color=red>hi</color> all", "Mod", "general", "MODID", 8, false, true));
+            BestHTTP.SocketIO.Server.ApiServer.PublishMessage("general", new ChatMessage("<color=\"red\">hi</color> <size=9>all", "Mod", "general", "MODID", 8, false, true));
             BestHTTP.SocketIO.Server.ApiServer.PublishMessage("trade", new ChatMessage("elsewhere", "Mod", "trade", "MODID", 8, false, true));
             UnityHost.RunFrames(5);
 

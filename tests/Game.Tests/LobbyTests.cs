@@ -180,6 +180,13 @@ namespace Game.Tests
             {
                 return;
             }
+            Image badge = null;
+            UnityHost.RegisterScene("Lobby", () =>
+            {
+                badge = Add<Image>("Badge");
+                badge.enabled = false;
+                Build<UICanAffordShopItemGraphic>("ShopButton", ("_storeId", "ItemShop"), ("_canAffordImage", badge));
+            });
             BootToLobby();
             var balances = new Dictionary<string, TextMeshProUGUI>();
             foreach (var currency in new[] { Enums.CurrencyType.GP, Enums.CurrencyType.ST })
@@ -192,10 +199,6 @@ namespace Game.Tests
                 wallet.SetActive(true);
                 balances[currency.ToString()] = display.GetComponentInChildren<TextMeshProUGUI>();
             }
-            Image badge = Add<Image>("Badge");
-            Build<UICanAffordShopItemGraphic>("ShopButton", ("_storeId", "ItemShop"), ("_canAffordImage", badge));
-            badge.enabled = false;
-            StoreManager.FetchStore("ItemShop");
             UnityHost.RunFrames(3);
 
             Assert.Equal("200", balances["GP"].text);

@@ -248,6 +248,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALockedMissileTurnsAfterARivalThatMovesSidewaysAndHitsIt()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PhotonPlayer rival = EnterBattle(inLobby: () => EquipmentManager.Loadout.TrySet(ProfileManager.Instance.GetWeaponProfile("weapon_missile_launcher"), true));
+            SnailController mine = Mine, theirs = Remote(rival);
+            LookAt(theirs.transform);
+            Assert.True(UnityHost.RunUntil(() => mine.Cam.HasLock, 60));
+
+            Press(SkyVuInput.Options.Fire);
+            Vector3 position = theirs.transform.position;
+            for (int frame = 0; frame < 100 && Sent("DamagedRPC").Count == 0; frame++)
+            {
+                position.x = Mathf.Min(position.x + 0.3f, 12f);
+                PhotonServer.SendSerializedView(rival, theirs.photonView.viewID, 100f, position, Quaternion.identity, Quaternion.identity, Quaternion.identity);
+                UnityHost.RunFrames(1);
+            }
+
+            PhotonServer.SentMessage hit = Assert.Single(Sent("DamagedRPC"));
+            Assert.Equal(rival, hit.TargetPlayer);
+            Assert.True((float)hit.Parameters[0] > 0f);
+        }
+
+        [Fact]
         public void HitsAreCappedAtTheHealthLeftAndAKilledSnailRespawnsWithFullHealthAfterTheDeathCamera()
         {
             if (RunInFreshProgram())
@@ -495,12 +521,7 @@ namespace Game.Tests
             {
                 return;
             }
-            PhotonPlayer rival = EnterBattle(inLobby: () =>
-            {
-                Transform bar = Resources.Load<GameObject>("Snail").transform.Find("HealthBar");
-                ((RectTransform)bar).sizeDelta = new Vector2(100f, 10f);
-                ((RectTransform)bar.Find("Fill")).sizeDelta = new Vector2(100f, 10f);
-            });
+            PhotonPlayer rival = EnterBattle();
             SnailController mine = Mine, theirs = Remote(rival);
 
             PhotonServer.SendRpc(rival, mine.photonView.viewID, "DamagedRPC", 50f, rival, mine.transform.position);
