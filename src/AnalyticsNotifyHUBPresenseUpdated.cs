@@ -18,9 +18,14 @@ public class AnalyticsNotifyHUBPresenseUpdated : MonoBehaviour
         // time is wall-clock seconds.
         _timeEntered = Time.realtimeSinceStartup;
 
-        // The handler is never removed here, so each time matchmaking is entered an exit event is
-        // sent, measured from the same entry time.
+        // Removed in OnDestroy, so only the hub that is open reports its exit, measured from its
+        // own entry time.
         MatchMakingManager.EnteringMatchmaking += OnEnteringMatchmaking;
+    }
+
+    private void OnDestroy()
+    {
+        MatchMakingManager.EnteringMatchmaking -= OnEnteringMatchmaking;
     }
 
     private void OnEnteringMatchmaking()

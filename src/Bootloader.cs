@@ -191,7 +191,7 @@ public class Bootloader : MonoBehaviour
 
     /// <summary>
     /// Unsubscribes on the first failure. A banned account gets its own popup. AccountNotFound
-    /// shows no popup at all.
+    /// shows no popup and listens again, for the device's account is created next.
     /// </summary>
     private void OnUserLoginFailed(string error)
     {
@@ -203,6 +203,7 @@ public class Bootloader : MonoBehaviour
         } 
         else if (error == "AccountNotFound")
         {
+            LoginManager.UserLoginFailed += OnUserLoginFailed;
         }
         else
         {

@@ -317,6 +317,7 @@ public static class MatchMakingManager
     private static void JoinedRoom(Room room)
     {
         PhotonConnectionManager.Instance.JoinedRoom -= JoinedRoom;
+        PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= JoinRoomFailed;
     }
 
     private static void JoinRoomFailed()

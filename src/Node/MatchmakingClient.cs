@@ -108,6 +108,9 @@ namespace Node {
 
         private void ListenToRoomJoin()
         {
+            // Removing first keeps one subscription when both the first entry and the assigned
+            // match listen.
+            UnlistenToRoomJoin();
             PhotonConnectionManager.Instance.PhotonJoinRoomFailed += OnJoinRoomFailed;
             PhotonConnectionManager.Instance.JoinedRoom += OnJoinedRoom;
             // OnReconnected reads _joining to decide whether to re-queue.

@@ -83,6 +83,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFreshDeviceWhoseAccountCreationIsRefusedShowsTheLoginFailedPopup()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PlayFab.PlayFabTitle.RefuseLoginsWith = PlayFab.PlayFabErrorCode.InternalServerError;
+
+            Assert.Equal("_loginFailedPopup", RunBoot());
+        }
+
+        [Fact]
         public void BannedAccountShowsTheBannedPopup()
         {
             if (RunInFreshProgram())

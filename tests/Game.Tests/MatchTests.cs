@@ -67,6 +67,7 @@ namespace Game.Tests
             {
                 BattleButton = Add<Button>("BattleButton");
                 BattleButton.gameObject.AddComponent<UIBattleButton>();
+                Add<AnalyticsNotifyHUBPresenseUpdated>("HubAnalytics");
             });
             UnityHost.RegisterScene("Matchmaking", () =>
             {
@@ -172,6 +173,27 @@ namespace Game.Tests
             Assert.True(UnityHost.RunUntil(() => PhotonNetwork.inRoom, 200));
             Assert.NotEqual("GoneRoom", PhotonNetwork.room.Name);
             Assert.Equal(1, Received("EnterMatchmaking", true));
+            Assert.Null(Object.FindObjectOfType<UIConfirmMenu>());
+        }
+
+        [Fact]
+        public void AnAssignedRoomThatRefusesTheJoinIsRetriedOncePerFailureUntilARoomIsJoined()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            BootToLobby();
+            BattleButton.onClick.Invoke();
+            Assert.True(UnityHost.RunUntil(() => GameSettingsManager.Instance.RoomName.StartsWith("Match"), 200));
+            string closed = GameSettingsManager.Instance.RoomName;
+            PhotonServer.CreateRoom(closed, new RoomOptions { IsOpen = false });
+
+            Assert.True(UnityHost.RunUntil(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name != "Lobby", 1000));
+            UnityHost.RunFrames(20);
+            Assert.NotEqual(closed, PhotonNetwork.room.Name);
+            Assert.Equal(2, Received("EnterMatchmaking", true));
+            Assert.Null(Object.FindObjectOfType<UIConfirmMenu>());
         }
 
         [Fact]
@@ -469,6 +491,27 @@ namespace Game.Tests
             Assert.Single(ApiServer.Received.Where(e => e.EventName == "LeaveMatchmaking"));
             Assert.Equal("Lobby", PhotonNetwork.room.Name);
             Assert.False(GameManager.Instance.HasGameMode);
+        }
+
+        [Fact]
+        public void EachHubExitIsRecordedOnceAndTimedFromThatHubsEntry()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            BootToLobby();
+            EnterMatchRoom();
+            BackToLobby.onClick.Invoke();
+            Assert.True(UnityHost.RunUntil(() => Active == "Lobby" && PhotonNetwork.inRoom, 200));
+            float entered = Time.realtimeSinceStartup;
+
+            EnterMatchRoom();
+
+            List<DeltaDNA.RecordedEvent> exits = DeltaDNA.DDNA.Instance.RecordedEvents.Where(e => e.Name == "exitedHUB").ToList();
+            Assert.Equal(2, exits.Count);
+            Assert.Equal("matching", exits[1].Parameters["hub_exit_reason"]);
+            Assert.True(System.Convert.ToSingle(exits[1].Parameters["hub_time"]) <= Time.realtimeSinceStartup - entered);
         }
 
         [Fact]
