@@ -355,18 +355,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CloseAppButtonQuits()
+        public void QuittingFromTheHubRecordsTheHubExitTheLogOutAndTheGameEnd()
         {
             if (RunInFreshProgram())
             {
                 return;
             }
+            MatchTests.BootToLobby();
             var button = new GameObject("Quit").AddComponent<Button>();
             button.gameObject.AddComponent<CloseAppButton>();
+            DeltaDNA.DDNA analytics = DeltaDNA.DDNA.Instance;
+            int before = analytics.RecordedEvents.Count;
 
             button.onClick.Invoke();
+            UnityHost.RunFrame();
 
             Assert.True(Application.HasQuit);
+            Assert.Equal(new[] { "exitedHUB", "loggedOut", "gameEnded" }, analytics.RecordedEvents.Skip(before).Select(e => e.Name));
+            Assert.Equal("game_end", analytics.RecordedEvents[before].Parameters["hub_exit_reason"]);
+            Assert.Empty(Object.FindObjectsOfType<GameObject>());
         }
 
         [Fact]

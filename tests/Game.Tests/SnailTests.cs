@@ -197,7 +197,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ACannonballThatLandsByTheRivalHurtsItOnceThroughItsOwner()
+        public void AnAimedCannonballStrikesTheRivalsBodyAndHurtsItOnceThroughItsOwner()
         {
             if (RunInFreshProgram())
             {
@@ -205,6 +205,7 @@ namespace Game.Tests
             }
             PhotonPlayer rival = EnterBattle();
             SnailController theirs = Remote(rival);
+            PhotonServer.SendSerializedView(rival, theirs.photonView.viewID, 100f, new Vector3(0f, 0.5f, 20.9f), Quaternion.identity, Quaternion.identity, Quaternion.identity);
             LookAt(theirs.transform);
 
             Press(SkyVuInput.Options.Fire);

@@ -15,10 +15,11 @@ namespace UnityEngine
         {
             get { return time - s_levelLoadTime; }
         }
-        public static float fixedDeltaTime { get; set; } = 0.05f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         private static float s_levelLoadTime;
+        private static double s_scaledTime, s_fixedTime;
 
         internal static void Advance(float step)
         {
@@ -27,8 +28,24 @@ namespace UnityEngine
             unscaledTime += step;
             realtimeSinceStartup += step;
             deltaTime = step * timeScale;
-            fixedDeltaTime = deltaTime;
             time += deltaTime;
+            s_scaledTime += deltaTime;
+        }
+
+        /// <summary>
+        /// True while another fixed step fits in the time so far: Unity runs that many each frame, and
+        /// deltaTime reads fixedDeltaTime inside them.
+        /// </summary>
+        internal static bool NextFixedStep()
+        {
+            if (s_fixedTime + fixedDeltaTime > s_scaledTime + 1e-6)
+            {
+                deltaTime = unscaledDeltaTime * timeScale;
+                return false;
+            }
+            s_fixedTime += fixedDeltaTime;
+            deltaTime = fixedDeltaTime;
+            return true;
         }
 
         internal static void LevelLoaded()
@@ -39,8 +56,10 @@ namespace UnityEngine
         internal static void Reset()
         {
             time = deltaTime = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = s_levelLoadTime = 0f;
+            s_scaledTime = s_fixedTime = 0d;
             frameCount = 0;
             timeScale = 1f;
+            fixedDeltaTime = 0.02f;
         }
     }
 
@@ -179,12 +198,13 @@ namespace UnityEngine
 
         public static bool runInBackground { get; set; }
 
-        /// <summary>Set once Quit has been asked for: the host ends its run.</summary>
+        /// <summary>Set once Quit has been asked for: at the end of the frame every behaviour hears OnApplicationQuit and every object is destroyed, and the host ends its run.</summary>
         public static bool HasQuit { get; private set; }
 
         public static void Quit()
         {
             HasQuit = true;
+            UnityHost.QuitAtEndOfFrame = true;
         }
 
         public static void OpenURL(string url)

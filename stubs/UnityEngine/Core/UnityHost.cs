@@ -20,6 +20,8 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         private static string s_persistentDataPath;
 
+        internal static bool QuitAtEndOfFrame;
+
         /// <summary>Seconds of game time that one frame advances.</summary>
         public static float FrameStep { get; set; } = 0.05f;
 
@@ -48,14 +50,29 @@ namespace UnityEngine
         {
             Time.Advance(FrameStep);
             StartPending();
-            ForEachBehaviour("FixedUpdate");
-            FixedStep?.Invoke();
+            while (Time.NextFixedStep())
+            {
+                ForEachBehaviour("FixedUpdate");
+                FixedStep?.Invoke();
+            }
             ForEachBehaviour("Update");
             RunCoroutines(false);
             ForEachBehaviour("LateUpdate");
             RunCoroutines(true);
             ProcessDestroys();
             SceneManager.ProcessPendingLoads();
+            if (QuitAtEndOfFrame)
+            {
+                QuitAtEndOfFrame = false;
+                ForEachBehaviour("OnApplicationQuit");
+                foreach (GameObject root in SceneObjects.Where(g => g.transform.parent == null).ToArray())
+                {
+                    if (!Object.IsNull(root))
+                    {
+                        DestroyNow(root);
+                    }
+                }
+            }
         }
 
         public static void RunFrames(int count)
@@ -92,6 +109,7 @@ namespace UnityEngine
             AllCoroutines.Clear();
             s_pendingDestroys.Clear();
             SceneBuilders.Clear();
+            QuitAtEndOfFrame = false;
             FixedStep = null;
             Time.Reset();
             SceneManager.Reset();
