@@ -131,13 +131,6 @@ namespace UnityEngine
             }
             foreach (JProperty property in fields.Properties())
             {
-                // The engine's own components keep what the inspector shows in properties (a RectTransform's sizeDelta).
-                PropertyInfo engineProperty = target.GetType().Assembly == typeof(AssetJson).Assembly ? target.GetType().GetProperty(property.Name) : null;
-                if (engineProperty != null)
-                {
-                    engineProperty.SetValue(target, Convert(property.Value, engineProperty.PropertyType, root));
-                    continue;
-                }
                 FieldInfo field = FindField(target.GetType(), property.Name);
                 field.SetValue(target, Convert(property.Value, field.FieldType, root));
             }

@@ -304,7 +304,14 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; }
+        [SerializeField]
+        private Vector2 m_SizeDelta;
+
+        public Vector2 sizeDelta
+        {
+            get { return m_SizeDelta; }
+            set { m_SizeDelta = value; }
+        }
         public Vector2 anchorMin { get; set; }
         public Vector2 anchorMax { get; set; }
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
