@@ -70,7 +70,10 @@ public class Ammunition : Photon.MonoBehaviour
     /// </summary>
     private void OnTriggerEnter(Collider other)
     {
-        if (_hasHit || !_propulsion.IsLocal || other.isTrigger)
+        // A snail is struck at its damage section, a trigger; its movement collider is flown
+        // through, as the layer collision matrix keeps projectiles off it.
+        bool struck = other.isTrigger ? other.GetComponent<DamageableSection>() != null : other.GetComponent<SnailController>() == null;
+        if (_hasHit || !_propulsion.IsLocal || !struck)
         {
             return;
         }

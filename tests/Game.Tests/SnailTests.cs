@@ -197,7 +197,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnAimedCannonballStrikesTheRivalsBodyAndHurtsItOnceThroughItsOwner()
+        public void AnAimedCannonballStrikesTheRivalsShellForFullDamageOnceThroughItsOwner()
         {
             if (RunInFreshProgram())
             {
@@ -215,7 +215,7 @@ namespace Game.Tests
             PhotonServer.SentMessage hit = Assert.Single(Sent("DamagedRPC"));
             Assert.Equal(rival, hit.TargetPlayer);
             Assert.Equal(Me, hit.Parameters[1]);
-            Assert.Equal(20f, (float)hit.Parameters[0]);
+            Assert.Equal(25f, (float)hit.Parameters[0]);
             Assert.Equal(1, PlayerInfoManager.Instance.GetPlayerInfoByName(Me.NickName).shots);
         }
 
@@ -271,7 +271,7 @@ namespace Game.Tests
 
             PhotonServer.SentMessage hit = Assert.Single(Sent("DamagedRPC"));
             Assert.Equal(rival, hit.TargetPlayer);
-            Assert.True((float)hit.Parameters[0] > 0f);
+            Assert.Equal(45f, (float)hit.Parameters[0]);
         }
 
         [Fact]
