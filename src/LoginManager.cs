@@ -267,6 +267,8 @@ public static class LoginManager
 
   public static void LoginWithFacebook()
   {
+    _lastLoginMethodType = LoginMethod.Facebook;
+
     _loginProxy.LoginWithFacebook();
   }
   

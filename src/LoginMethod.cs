@@ -6,5 +6,6 @@ public enum LoginMethod
     DeviceID,
     Playfab,
     Steam,
-    Email
+    Email,
+    Facebook
 }

@@ -108,14 +108,14 @@ public class UIChatBubble : UIBaseComponentController
     }
 
     /// <summary>
-    /// Stops the running routine only while a bubble is active, so a new message restarts the fade
-    /// and the three-second hold.
+    /// Stops the running routine and its nested fade only while a bubble is active, so a new message
+    /// restarts the fade and the three-second hold.
     /// </summary>
     private void StartShowRoutine()
     {
         if (_bubbleIsActive && _showBubbleRoutine != null)
         {
-            StopCoroutine(_showBubbleRoutine);
+            StopAllCoroutines();
         }
 
         _showBubbleRoutine = StartCoroutine(ShowBubbleRoutine());

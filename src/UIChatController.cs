@@ -14,8 +14,8 @@ using UnityEngine.SceneManagement;
 public class UIChatController : MonoBehaviour
 {
     /// <summary>
-    /// With timestamps for the last three sends, a third message within 9 seconds of the oldest one
-    /// is refused.
+    /// With timestamps for the last two sends, a third message within 9 seconds of the older one is
+    /// refused.
     /// </summary>
     private const float SECONDS_MUST_PASS_BEFORE_THIRD_MESSAGE = 9;
     private const int MESSAGE_CHAR_LIMIT = 70;
@@ -30,8 +30,7 @@ public class UIChatController : MonoBehaviour
     private PhotonView _photonView;
 
     private ChatMessage _lastSentMessage;
-    private string _userIdToValidate;
-    private string _systemMessageToValidate;
+    private List<KeyValuePair<string, string>> _systemMessagesToValidate = new List<KeyValuePair<string, string>>();
     private Queue<float> _timeStampsLastThreeMessages = new Queue<float>();
     private Queue<ChatMessage> _chatMessageHistory = new Queue<ChatMessage>();
     private string _generalChannel = "general";
@@ -134,8 +133,8 @@ public class UIChatController : MonoBehaviour
 
     private bool SpammedTooMuch()
     {
-        // Count > 1 with Peek gives the oldest stored send; for example sends at 0s and 2s then a
-        // try at 5s is refused, since 5 - 0 < 9.
+        // Count > 1 with Peek gives the older of the last two sends; for example sends at 0s and 2s
+        // then a try at 5s is refused, since 5 - 0 < 9.
         return _timeStampsLastThreeMessages.Count > 1 && Time.time - _timeStampsLastThreeMessages.Peek() < SECONDS_MUST_PASS_BEFORE_THIRD_MESSAGE;
     }
 
@@ -170,29 +169,43 @@ public class UIChatController : MonoBehaviour
         UpdateTimeStamps();
     }
 
+    /// <summary>
+    /// The admin check looks up the player who actually sent the RPC, not the id it claims.
+    /// </summary>
     [PunRPC]
-    void SendSystemMessageRPC(string message, string userId)
+    void SendSystemMessageRPC(string message, string userId, PhotonMessageInfo info)
     {
-        _systemMessageToValidate = message;
-        _userIdToValidate = userId;
+        // With no id the lookup would read the local user's own data.
+        if (string.IsNullOrEmpty(info.sender.UserId))
+        {
+            return;
+        }
+        _systemMessagesToValidate.Add(new KeyValuePair<string, string>(info.sender.UserId, message));
+        UserManager.CustomReadOnlyDataFetchSucceeded -= OnCustomReadOnlyDataFetchSucceeded;
         UserManager.CustomReadOnlyDataFetchSucceeded += OnCustomReadOnlyDataFetchSucceeded;
         List<string> keys = new List<string>();
         keys.Add(Enums.PlayerDataKeys.isAdmin.ToString());
-        UserManager.FetchUserCustomReadOnlyData(_userIdToValidate, keys);
+        UserManager.FetchUserCustomReadOnlyData(info.sender.UserId, keys);
     }
 
     private void OnCustomReadOnlyDataFetchSucceeded(Dictionary<string, string> customData)
     {
-        // Only the reply whose PFID matches the sender unsubscribes and is acted on; replies for
-        // other users leave the handler in place.
-        if (customData.ContainsKey("PFID") && customData["PFID"] == _userIdToValidate)
+        // A reply is acted on for the oldest waiting message of the sender whose PFID it carries;
+        // the handler unsubscribes once no message waits.
+        int index = customData.ContainsKey("PFID") ? _systemMessagesToValidate.FindIndex(pending => pending.Key == customData["PFID"]) : -1;
+        if (index >= 0)
         {
-            UserManager.CustomReadOnlyDataFetchSucceeded -= OnCustomReadOnlyDataFetchSucceeded;
+            string message = _systemMessagesToValidate[index].Value;
+            _systemMessagesToValidate.RemoveAt(index);
+            if (_systemMessagesToValidate.Count == 0)
+            {
+                UserManager.CustomReadOnlyDataFetchSucceeded -= OnCustomReadOnlyDataFetchSucceeded;
+            }
             if(customData.ContainsKey(Enums.PlayerDataKeys.isAdmin.ToString()))
             {
                 if(bool.Parse(customData[Enums.PlayerDataKeys.isAdmin.ToString()]))
                 {
-                    SendSystemMessage(_systemMessageToValidate);
+                    SendSystemMessage(message);
                 }
             }
         }
@@ -200,9 +213,8 @@ public class UIChatController : MonoBehaviour
 
     private void UpdateTimeStamps()
     {
-        // Holds at most three timestamps, which SpammedTooMuch relies on when it peeks at the
-        // oldest.
-        if (_timeStampsLastThreeMessages.Count > 2)
+        // Holds at most two timestamps, which SpammedTooMuch relies on when it peeks at the older.
+        if (_timeStampsLastThreeMessages.Count > 1)
         {
             _timeStampsLastThreeMessages.Dequeue();
         }

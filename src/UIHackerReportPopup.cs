@@ -42,6 +42,7 @@ public class UIHackerReportPopup : MonoBehaviour
     /// </summary>
     private float _timeout = 20f;
     bool _sendingReport;
+    private Coroutine _sendingTimeoutRoutine;
 
     [SerializeField]
     private GameObject _sendingOverlay;
@@ -114,10 +115,10 @@ public class UIHackerReportPopup : MonoBehaviour
         }
 
         _sendingOverlay.SetActive(true);
-        // Cleared by whichever of OnReportSent or the timeout runs first, so the other does
-        // nothing.
+        // Cleared by whichever of OnReportSent or the timeout runs first; OnReportSent also stops
+        // the timeout, so it cannot reset a later send.
         _sendingReport = true;
-        StartCoroutine(SendingTimeout());
+        _sendingTimeoutRoutine = StartCoroutine(SendingTimeout());
         StartCoroutine(SendReportAfterDelay());
     }
 
@@ -158,6 +159,7 @@ public class UIHackerReportPopup : MonoBehaviour
     private void OnReportSent()
     {
         HackerReporter.HackerReportSent -= OnReportSent;
+        StopCoroutine(_sendingTimeoutRoutine);
         _otherNameInputField.text = string.Empty;
         _descInputField.text = string.Empty;
         _sendingOverlay.SetActive(false);

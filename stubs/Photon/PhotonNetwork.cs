@@ -230,6 +230,7 @@ public static partial class PhotonNetwork
                 return;
             }
             SetState(ClientState.Authenticating);
+            s_player.UserId = AuthValues?.UserId;
             SendCallback("OnConnectedToPhoton");
             Answer(() =>
             {

@@ -22,6 +22,9 @@ public class PhotonPlayer
 
     public bool IsLocal { get; private set; }
 
+    /// <summary>The user id the player authenticated with (the local one's AuthValues.UserId).</summary>
+    public string UserId { get; internal set; }
+
     public bool IsMasterClient
     {
         get

@@ -107,7 +107,7 @@ public static class PhotonServer
     }
 
     /// <summary>Another player joins a room (by default the local client's); the local client hears of it on a later frame.</summary>
-    public static PhotonPlayer AddPlayer(string nickName, Hashtable customProperties = null, string roomName = null)
+    public static PhotonPlayer AddPlayer(string nickName, Hashtable customProperties = null, string roomName = null, string userId = null)
     {
         Room room = roomName == null ? PhotonNetwork.room : FindRoom(roomName);
         if (room == null || !RoomList.Contains(room))
@@ -118,7 +118,7 @@ public static class PhotonServer
         {
             throw new InvalidOperationException("Room " + room.Name + " is full.");
         }
-        var player = new PhotonPlayer(room.NextActorId++, nickName, false) { ServerRoom = room };
+        var player = new PhotonPlayer(room.NextActorId++, nickName, false) { ServerRoom = room, UserId = userId };
         player.CustomProperties.MergeChanges(Hashtable.StringKeys(customProperties));
         Post(() =>
         {

@@ -213,16 +213,18 @@ namespace Game.Tests
             {
                 return;
             }
-            PlayFabTitle.AddAccount(SystemInfo.deviceUniqueIdentifier).SetReadOnlyData("isAdmin", "true");
+            PlayFabTitle.Account admin = PlayFabTitle.AddAccount(SystemInfo.deviceUniqueIdentifier);
+            admin.SetReadOnlyData("isAdmin", "true");
             PlayFabTitle.Account mallory = PlayFabTitle.AddAccount("mallory", "Mallory");
             mallory.SetReadOnlyData("isAdmin", "false");
             BootToLobby();
             BuildChat();
-            PhotonPlayer remote = PhotonServer.AddPlayer("Mallory");
+            PhotonPlayer remote = PhotonServer.AddPlayer("Mallory", userId: mallory.PlayFabId);
             UnityHost.RunFrame();
             int shown = Lines().Count;
 
             PhotonServer.SendRpc(remote, ChatViewId, "SendSystemMessageRPC", "Free gems at evil.example", mallory.PlayFabId);
+            PhotonServer.SendRpc(remote, ChatViewId, "SendSystemMessageRPC", "Free gems, says the admin", admin.PlayFabId);
             UnityHost.RunFrames(5);
             Assert.Equal(shown, Lines().Count);
 
@@ -299,6 +301,12 @@ namespace Game.Tests
             Assert.True(UnityHost.RunUntil(() => group.alpha >= 0.75f, 100));
             Assert.Equal("over here", bubble.GetComponentInChildren<TextMeshProUGUI>().text);
             UnityHost.RunFrames(50);
+            Assert.Equal(0.75f, group.alpha);
+            Assert.True(UnityHost.RunUntil(() => group.alpha < 0.75f, 100));
+
+            _chat.TrySendMessage("still here");
+            UnityHost.RunFrames(30);
+            Assert.Equal("still here", bubble.GetComponentInChildren<TextMeshProUGUI>().text);
             Assert.Equal(0.75f, group.alpha);
             Assert.True(UnityHost.RunUntil(() => group.alpha == 0f, 100));
         }
