@@ -125,10 +125,9 @@ public class APIConnectionManager
         //Modify handler for int, because it cannot convert double to int
         JsonMapper.RegisterImporter<double, int>(delegate(double input)
         {
-            // Rounds half up for positive values: 2.5 becomes 3 and 2.4 becomes 2. The cast
-            // truncates toward zero, so -2.6 becomes -2. The importer is global to JsonMapper and
-            // affects all LitJson parsing.
-            return (int)(input + 0.5);
+            // Rounds half up: 2.5 becomes 3, 2.4 becomes 2 and -1 stays -1. The importer is global
+            // to JsonMapper and affects all LitJson parsing.
+            return (int)Math.Floor(input + 0.5);
         });
 
         manager.Socket.On(SocketIOEventTypes.Connect, OnServerConnect);
@@ -161,6 +160,7 @@ public class APIConnectionManager
 
     private void _Disconnect()
     {
+        UserManager.UserPropertiesFilled -= OnUserLoggedIn;
         ChatManager.UnInit();
         Node.MatchmakingClient.UnInit();
         manager.Close();

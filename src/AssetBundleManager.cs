@@ -100,13 +100,14 @@ public class AssetBundleManager
 
         // The cache is keyed by URL and version. The same version reuses the cached bundle, and a
         // new version downloads again.
-        WWW www = WWW.LoadFromCacheOrDownload(_patch.DownloadURL, _patch.Version);
+        WWW www = _www = WWW.LoadFromCacheOrDownload(_patch.DownloadURL, _patch.Version);
 
         yield return www;
         
         // The handle is marked done even when the download failed, in which case Resource is null.
         _bundleHandle.Resource = _bundle = www.assetBundle;
         _bundleHandle.isDone = true;
+        IsDone = true;
 
         _bundleClaims--;
 
@@ -218,7 +219,15 @@ public class AssetBundleManager
         while (!bundleHandle.isDone)
             yield return new WaitForSeconds(0.05f);
 
-        handle.Request = bundleHandle.Resource.LoadAssetAsync(name, type);
+        // A failed download leaves no bundle: the handle is then done with no asset.
+        if (bundleHandle.Resource == null)
+        {
+            handle.BundleFailed = true;
+        }
+        else
+        {
+            handle.Request = bundleHandle.Resource.LoadAssetAsync(name, type);
+        }
 
         while (!handle.isDone)
             yield return new WaitForSeconds(0.1f);
@@ -246,7 +255,14 @@ public class AssetBundleManager
         while (!bundleHandle.isDone)
             yield return new WaitForSeconds(0.05f);
 
-        handle.Request = bundleHandle.Resource.LoadAssetAsync(name, typeof(T));
+        if (bundleHandle.Resource == null)
+        {
+            handle.BundleFailed = true;
+        }
+        else
+        {
+            handle.Request = bundleHandle.Resource.LoadAssetAsync(name, typeof(T));
+        }
 
         // Yielding the AssetBundleRequest resumes once the asset is loaded.
         yield return handle.Request;

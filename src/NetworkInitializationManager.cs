@@ -10,9 +10,10 @@ using Chimera.GameSparks;
 public static class NetworkInitializationManager
 {
     /// <summary>
-    /// The fully-initialized event is raised only once the success counter reaches this value.
+    /// The fully-initialized event is raised only once the success counter reaches this value, one
+    /// for each of the eight success events subscribed below.
     /// </summary>
-    public const int NUMBER_OF_CALLBACKS = 10;
+    public const int NUMBER_OF_CALLBACKS = 8;
     private static int _numberOfSuccessedCallbacks;
 
     private static event System.Action _networkFullyInitialized;

@@ -279,8 +279,9 @@ public class PhotonConnectionManager : Utils.PersistentMonoBehaviourSingleton<Ph
 
     /// <summary>
     /// The callbacks are stored in fields and added to the lobby-joined and connect-failed events;
-    /// whichever event fires first removes both, so each is meant to run at most once per call. A
-    /// later call overwrites the stored callbacks before the earlier pair has been removed.
+    /// whichever event fires first removes both and the cleanup's own two handlers, so each runs at
+    /// most once per call. A later call overwrites the stored callbacks before the earlier pair has
+    /// been removed.
     /// </summary>
     public void ReconnectToPhoton(Action successCallback, Action<string> failureCallback)
     {
@@ -314,6 +315,8 @@ public class PhotonConnectionManager : Utils.PersistentMonoBehaviourSingleton<Ph
     {
         _joinedLobby -= _successfullyConnectedToPhotonCallback;
         _connectToPhotonFailed -= _failedToConnectToPhotonCallback;
+        _joinedLobby -= DismissIndicatorAndUnsusbcribeFromConnectionEvents;
+        _connectToPhotonFailed -= DismissIndicatorAndUnsusbcribeFromConnectionEvents;
     }
 
     /// <summary>
@@ -514,6 +517,13 @@ public class PhotonConnectionManager : Utils.PersistentMonoBehaviourSingleton<Ph
             PhotonNetwork.AuthValues.UserId = UserManager.CurrentUser.UserId;
 
             PhotonNetwork.ConnectToMaster("app-us.exitgamescloud.com", 5055, "YOUR_PHOTON_APP_ID", GameManager.PhotonNetworkGameVersion);
+
+            // The next request waits until the client is ready on the master server or the connect
+            // has failed, so a queued room request is not sent while still connecting.
+            while (!IsConnected && PhotonNetwork.connectionState != ConnectionState.Disconnected)
+            {
+                yield return null;
+            }
         }
     }
 
@@ -607,10 +617,10 @@ public class PhotonConnectionManager : Utils.PersistentMonoBehaviourSingleton<Ph
             yield break;
         }
 
-        // The leave is treated as done only when the client is back in the lobby; if the
-        // connection drops instead, this loop keeps waiting until the next Disconnect request
-        // stops it.
-        while (PhotonNetwork.connectionStateDetailed != ClientState.JoinedLobby)
+        // The leave is treated as done when the client is back in the lobby, or when the
+        // connection has dropped instead.
+        while (PhotonNetwork.connectionStateDetailed != ClientState.JoinedLobby &&
+               PhotonNetwork.connectionState != ConnectionState.Disconnected)
         {
             yield return null;
         }

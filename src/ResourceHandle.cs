@@ -39,13 +39,16 @@ public class BundleResourceHandle<T> : ResourceHandle<T> where T : UnityEngine.O
 	}
 
 	/// <summary>
-	/// Until Request is assigned, Resource is null, isDone is false and progress is 0.
+	/// Until Request is assigned, Resource is null, isDone is false and progress is 0; a load whose
+	/// bundle failed to download gets no Request and is done with a null Resource.
 	/// </summary>
 	public T Resource { get { return Request != null ? (T)Request.asset : null; } }
 	
-	public bool isDone { get { return Request != null ? Request.isDone : false; } }
+	public bool isDone { get { return Request != null ? Request.isDone : BundleFailed; } }
 	
 	public float progress {  get { return Request != null ? Request.progress : 0.0f; } }
 
     public AssetBundleRequest Request { get; set; }
+
+    public bool BundleFailed { get; set; }
 }

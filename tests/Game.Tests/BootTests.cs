@@ -47,6 +47,43 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheBootRaisesNetworkFullyInitializedOnce()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            int raised = 0;
+            NetworkInitializationManager.NetworkFullyInitialized += () => raised++;
+
+            Assert.Null(RunBoot());
+            Assert.Equal(1, raised);
+        }
+
+        [Fact]
+        public void RoomRequestsQueuedWhileDisconnectedRunOnceConnected()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            RunBoot();
+            PhotonConnectionManager rooms = PhotonConnectionManager.Instance;
+
+            rooms.DisconnectFromPhoton();
+            rooms.CreateRoom(new Room("Practice", new RoomOptions { MaxPlayers = 4 }));
+            Assert.True(UnityHost.RunUntil(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name == "Practice", 50));
+
+            // A reconnect disconnects at once while the leave waits to be back on the master server.
+            bool reconnected = false;
+            rooms.LeaveRoom();
+            UnityHost.RunFrames(1);
+            Assert.True(rooms.IsLeavingRoom);
+            rooms.ReconnectToPhoton(() => reconnected = true, null);
+            Assert.True(UnityHost.RunUntil(() => reconnected, 50));
+        }
+
+        [Fact]
         public void AfterTheBootRoomsAreLeftCreatedAndJoined()
         {
             if (RunInFreshProgram())

@@ -102,6 +102,23 @@ namespace Game.Tests
             Assert.True(olderManager.ActiveDispose && newerManager.ActiveDispose);
         }
 
+        [Fact]
+        public void FailedBundleDownloadEndsTheLoadsWithNoAssetAndTellsItsError()
+        {
+            SkyVuPatch patch = WritePatch("settings_1.bundle", 101, "Settings/Api", "patched.example");
+            AssetBundleManager manager = Push(patch);
+            File.Delete(new Uri(patch.DownloadURL).LocalPath);
+
+            ResourceHandle<APIConnectionSettings> handle = SkyVuResources.Instance.LoadAsync<APIConnectionSettings>("Settings/Api");
+            ResourceHandle<UnityEngine.Object> untyped = manager.LoadAsync("Settings/Api", typeof(APIConnectionSettings));
+
+            Assert.True(UnityHost.RunUntil(() => handle.isDone && untyped.isDone, 100));
+            Assert.Null(handle.Resource);
+            Assert.Null(untyped.Resource);
+            Assert.True(manager.IsDone);
+            Assert.StartsWith("Couldn't open file", manager.Error);
+        }
+
         private static void LogIn()
         {
             PlayFabSettings.TitleId = "YOUR_PLAYFAB_TITLE_ID";
