@@ -21,6 +21,7 @@ public class AudioManager : MonoBehaviour
     private AudioSource _soundEffectsAudioSource; //SFX AudioSource
     private static float _soundEffectsVolume = 1f;
     private static float _musicVolume = 1f;
+    private float _ambientVolumeScale = 1f;
 
     private static AudioManager _instance;
     [SerializeField]
@@ -215,6 +216,7 @@ public class AudioManager : MonoBehaviour
     public void PlayAmbientLoop(AudioClip audioClip, float volumeScale = 1f)
     {
         _ambientAudioSource.Stop();
+        _ambientVolumeScale = volumeScale;
         _ambientAudioSource.volume = _soundEffectsVolume * volumeScale;
         _ambientAudioSource.loop = true;
         _ambientAudioSource.clip = audioClip;
@@ -291,6 +293,7 @@ public class AudioManager : MonoBehaviour
         {
             _soundEffectsAudioSource.volume = _soundEffectsVolume;
         }
+        SetAmbientVolumeScale(_ambientVolumeScale);
 
         PlayerPrefs.SetFloat("SoundEffectsVolume", _soundEffectsVolume);
     }
@@ -325,6 +328,7 @@ public class AudioManager : MonoBehaviour
 
     public void SetAmbientVolumeScale(float volumePercent)
     {
+        _ambientVolumeScale = volumePercent;
         if (_ambientAudioSource != null)
         {
             _ambientAudioSource.volume = Mathf.Clamp(volumePercent * _soundEffectsVolume, 0f, 1f);
@@ -391,10 +395,11 @@ public class AudioManager : MonoBehaviour
 
     public void PlayMusic(AudioClip audioClip, bool loop = true)
     {
-        // The clip already assigned is not restarted, and its loop flag and volume are left as
+        // The clip already playing is not restarted, and its loop flag and volume are left as
         // they are. The scaled overload still applies its scale.
-        if (audioClip != null && _musicAudioSource != null && _musicAudioSource.clip != audioClip)
+        if (audioClip != null && _musicAudioSource != null && (_musicAudioSource.clip != audioClip || !_musicAudioSource.isPlaying))
         {
+            StopCoroutine("FadeOutMusicRoutine");
             _musicAudioSource.Stop();
 
             _musicAudioSource.volume = _musicVolume;

@@ -54,11 +54,12 @@ public class UIGameSettingDropdown : UIGameSettingController
 
     public void SetValue(int newValue)
     {
-        // Setting value also fires onValueChanged when it differs, so listeners can run twice for
-        // one call.
+        // Setting value fires onValueChanged when it differs, so ValueChanged is raised here only
+        // when it did not.
+        int oldValue = _dropdown.value;
         _dropdown.value = newValue;
 
-        if (_valueChanged != null)
+        if (_dropdown.value == oldValue && _valueChanged != null)
         {
             _valueChanged(newValue);
         }
@@ -80,8 +81,9 @@ public class UIGameSettingDropdown : UIGameSettingController
     {
         // Raises ValueChanged explicitly because assigning an unchanged value does not fire
         // onValueChanged.
+        int oldValue = _dropdown.value;
         _dropdown.value = PlayerPrefs.GetInt(_settingKeyName.ToString());
-        if (_valueChanged != null)
+        if (_dropdown.value == oldValue && _valueChanged != null)
         {
             _valueChanged(_dropdown.value);
         }
@@ -90,10 +92,11 @@ public class UIGameSettingDropdown : UIGameSettingController
 
     public override void SetDefaultValue()
     {
+        int oldValue = _dropdown.value;
         _dropdown.value = _defaultValue;
         // Saving the default makes the key exist, so the next Init loads rather than defaults.
         SaveValue();
-        if (_valueChanged != null)
+        if (_dropdown.value == oldValue && _valueChanged != null)
         {
             _valueChanged(_dropdown.value);
         }

@@ -30,7 +30,7 @@ public class UIGameSettingSlider : UIGameSettingController
             _updated += value;
             // A new subscriber is called at once with the current value, which requires Init to
             // have set _slider.
-            _updated(_slider.value);
+            value(_slider.value);
         }
         remove
         {
@@ -45,6 +45,7 @@ public class UIGameSettingSlider : UIGameSettingController
         _slider = GetComponent<Slider>();
         _slider.onValueChanged.AddListener(this.OnValueChanged);
         base.Init();
+        UpdateValueDisplay(_slider.value);
     }
 
     private void OnValueChanged(float value)

@@ -163,7 +163,7 @@ public class UIQualitySettingsController : MonoBehaviour
         resY.Trim();
         _resHeight = int.Parse(resY);
 
-        if (Screen.currentResolution.width != _resWidth || Screen.currentResolution.height != _resHeight)
+        if (Screen.width != _resWidth || Screen.height != _resHeight)
         {
             Screen.SetResolution(_resWidth, _resHeight, _isFullscreen);
         }

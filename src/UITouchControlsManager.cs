@@ -20,6 +20,8 @@ public class UITouchControlsManager : PersistentMonoBehaviourSingleton<UITouchCo
   [SerializeField]
   private GameObject _fireButton;
 
+  private bool _fireButtonInState;
+
   protected override void Awake()
   {
     base.Awake();
@@ -40,7 +42,7 @@ public class UITouchControlsManager : PersistentMonoBehaviourSingleton<UITouchCo
   }
 
   private void OnLoadoutChanged() {
-    _fireButton.SetActive(!ShouldHideFireButton());
+    _fireButton.SetActive(_fireButtonInState && !ShouldHideFireButton());
   }
 
   public void SetState(UITouchControlsState state)
@@ -52,6 +54,7 @@ public class UITouchControlsManager : PersistentMonoBehaviourSingleton<UITouchCo
     }
 
     ActiveTouchControlsForState activeState = _activeTouchControlsForStates.Where(x => x.State == state).FirstOrDefault();
+    _fireButtonInState = activeState != null && activeState.TouchControls.Contains(_fireButton);
 
     if (activeState != null)
     {

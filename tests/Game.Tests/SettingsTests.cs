@@ -52,6 +52,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MusicPlaysAgainAfterItsFadeAndAnEarlierFadeLeavesNewMusicPlaying()
+        {
+            AudioManager audio = AudioManager.Instance;
+            AudioSource music = Source(audio, "MusicAudioSource");
+            var lobby = Resources.Load<AudioClip>("Music/Lobby");
+
+            audio.PlayMusic(lobby);
+            audio.FadeOutMusic(1f);
+            Assert.True(UnityHost.RunUntil(() => !music.isPlaying, 100));
+            audio.PlayMusic(lobby);
+            Assert.True(music.isPlaying);
+
+            audio.FadeOutMusic(1f);
+            UnityHost.RunFrames(2);
+            audio.PlayMusic(Resources.Load<AudioClip>("Music/Match"));
+            UnityHost.RunFrames(100);
+            Assert.True(music.isPlaying);
+            Assert.Equal(0.5f, music.volume);
+        }
+
+        [Fact]
+        public void AmbientLoopKeepsItsScaleOfTheEffectsVolumeWhenThatChanges()
+        {
+            AudioManager audio = AudioManager.Instance;
+            audio.PlayAmbientLoop(Resources.Load<AudioClip>("Sounds/Waterfall"), 0.5f);
+
+            audio.SetGlobalSoundEffectsVolume(0.6f);
+
+            Assert.Equal(0.3f, Source(audio, "AmbientAudioSource").volume, 3);
+        }
+
+        [Fact]
         public void GlobalVolumesAreSavedAndMuteKeepsThem()
         {
             AudioManager audio = AudioManager.Instance;
@@ -175,6 +207,13 @@ namespace Game.Tests
             Assert.Equal(0, PlayerPrefs.GetInt(PlayerPrefConstants.GameSettings.Resolution.ToString()));
             Assert.Equal(1920, Screen.width);
             Assert.Equal(1080, Screen.height);
+
+            // In a window, choosing the desktop's own size after a smaller one resizes the window.
+            PlayerPrefsManager.SaveValue(PlayerPrefConstants.GameSettings.Fullscreen.ToString(), 0);
+            PlayerPrefsManager.SaveValue(PlayerPrefConstants.GameSettings.Resolution.ToString(), 1);
+            PlayerPrefsManager.SaveValue(PlayerPrefConstants.GameSettings.Resolution.ToString(), 0);
+            Assert.Equal(1920, Screen.width);
+            Assert.False(Screen.fullScreen);
         }
 
         [Fact]
@@ -307,10 +346,15 @@ namespace Game.Tests
             touch.SetState(UITouchControlsState.Lobby);
             Assert.True(Touch("FireButton").gameObject.activeSelf);
 
-            EquipmentManager.Loadout.TryUnset(EquipmentManager.Loadout.LobbyWeapon, true);
+            WeaponProfile weapon = EquipmentManager.Loadout.LobbyWeapon;
+            EquipmentManager.Loadout.TryUnset(weapon, true);
             Assert.False(Touch("FireButton").gameObject.activeSelf);
             touch.SetState(UITouchControlsState.Disabled);
             Assert.False(Touch("MoveStick").gameObject.activeSelf || Touch("JumpButton").gameObject.activeSelf);
+            EquipmentManager.Loadout.TrySet(weapon, true);
+            Assert.False(Touch("FireButton").gameObject.activeSelf);
+            touch.SetState(UITouchControlsState.Lobby);
+            Assert.True(Touch("FireButton").gameObject.activeSelf);
         }
 
         [Fact]

@@ -35,7 +35,12 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value = null)
         {
             var routine = UnityHost.InvokeMethod(this, methodName, value) as IEnumerator;
-            return StartCoroutine(routine);
+            Coroutine coroutine = StartCoroutine(routine);
+            if (coroutine != null)
+            {
+                coroutine.MethodName = methodName;
+            }
+            return coroutine;
         }
 
         public void StopCoroutine(Coroutine routine)

@@ -269,9 +269,10 @@ namespace UnityEngine
             get { return s_resolutions.ToArray(); }
         }
 
+        /// <summary>In a window this is the desktop's mode (the largest), as in Unity, not the window's size.</summary>
         public static Resolution currentResolution
         {
-            get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
+            get { return fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : s_resolutions[s_resolutions.Length - 1]; }
         }
 
         public static void SetResolution(int newWidth, int newHeight, bool fullscreen)
