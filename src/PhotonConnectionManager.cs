@@ -553,6 +553,9 @@ public class PhotonConnectionManager : Utils.PersistentMonoBehaviourSingleton<Ph
         roomOptions.MaxPlayers = (byte) room.MaxPlayers;
         roomOptions.CustomRoomProperties = room.CustomProperties;
         roomOptions.CustomRoomPropertiesForLobby = room.PropertiesListedInLobby;
+        // The chat checks a system line against its sender's user id, which a room shares only
+        // when it publishes them.
+        roomOptions.PublishUserId = true;
 
         PhotonNetwork.CreateRoom(room.Name, roomOptions, null);
         // The failure flag is reset after the request is sent; a failure callback arriving before
@@ -580,6 +583,7 @@ public class PhotonConnectionManager : Utils.PersistentMonoBehaviourSingleton<Ph
         roomOptions.MaxPlayers = (byte)room.MaxPlayers;
         roomOptions.CustomRoomProperties = room.CustomProperties;
         roomOptions.CustomRoomPropertiesForLobby = room.PropertiesListedInLobby;
+        roomOptions.PublishUserId = true;
 
         PhotonNetwork.JoinOrCreateRoom(roomName, roomOptions, null);
         _joinRoomFailed = false;

@@ -118,7 +118,7 @@ public static class PhotonServer
         {
             throw new InvalidOperationException("Room " + room.Name + " is full.");
         }
-        var player = new PhotonPlayer(room.NextActorId++, nickName, false) { ServerRoom = room, UserId = userId };
+        var player = new PhotonPlayer(room.NextActorId++, nickName, false) { ServerRoom = room, UserId = room.PublishUserId ? userId : null };
         player.CustomProperties.MergeChanges(Hashtable.StringKeys(customProperties));
         Post(() =>
         {

@@ -53,7 +53,11 @@ public class Room : RoomInfo
         : base(roomName, Hashtable.StringKeys(options?.CustomRoomProperties), options?.MaxPlayers ?? 0, options?.IsOpen ?? true, options?.IsVisible ?? true, 0)
     {
         PropertiesListedInLobby = options?.CustomRoomPropertiesForLobby ?? new string[0];
+        PublishUserId = options?.PublishUserId ?? false;
     }
+
+    /// <summary>As in PUN, the players of a room know each other's user ids only when the room publishes them.</summary>
+    internal bool PublishUserId { get; private set; }
 
     public string[] PropertiesListedInLobby { get; private set; }
 
@@ -154,6 +158,7 @@ public class RoomOptions
     public byte MaxPlayers;
     public Hashtable CustomRoomProperties;
     public string[] CustomRoomPropertiesForLobby = new string[0];
+    public bool PublishUserId;
 }
 
 /// <summary>The stand-in's server has a single lobby; the game passes null.</summary>

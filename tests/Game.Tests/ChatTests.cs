@@ -233,6 +233,12 @@ namespace Game.Tests
             Assert.Equal("Servers restart in 5 minutes", Lines().Last());
             Assert.Equal(Color.yellow, _grid.GetComponentsInChildren<UIChatMessage>().Last().GetComponent<TextMeshProUGUI>().color);
             Assert.Equal(0, Published());
+
+            PlayFabTitle.Account ada = PlayFabTitle.AddAccount("ada", "Ada");
+            ada.SetReadOnlyData("isAdmin", "true");
+            PhotonServer.SendRpc(PhotonServer.AddPlayer("Ada", userId: ada.PlayFabId), ChatViewId, "SendSystemMessageRPC", "Ada's line", ada.PlayFabId);
+            UnityHost.RunFrames(5);
+            Assert.Equal("Ada's line", Lines().Last());
         }
 
         [Fact]
