@@ -489,7 +489,7 @@ public class CameraStateController : MonoBehaviour
             Debug.DrawLine(sourcePoint, point, Color.red);
 
             RaycastHit hit;
-            if (Physics.Linecast(sourcePoint, point, out hit, _enemyLayers))
+            if (Physics.Linecast(sourcePoint, point, out hit, _enemyLayers | _lockBreakableLayers))
             {
                 if (hit.collider == targetCollider)
                 {

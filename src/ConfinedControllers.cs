@@ -69,8 +69,12 @@ public class ConfinedNoClippingOrbitCameraController : NoClippingOrbitCameraCont
         // Project forward onto the snail's up plane
         var up = _snail.transform.up;
         // Flattening onto the snail's up plane keeps the snail upright on slopes. A direction
-        // parallel to up gives a zero vector here.
+        // parallel to up gives a zero vector here, which keeps the last desired rotation.
         var projectedForward = Vector3.ProjectOnPlane(forward, up).normalized;
+        if (projectedForward == Vector3.zero)
+        {
+            return;
+        }
 
         // Apply rotation to snail
         _desiredRotation = Quaternion.LookRotation(projectedForward, up);
@@ -78,7 +82,8 @@ public class ConfinedNoClippingOrbitCameraController : NoClippingOrbitCameraCont
 
     protected virtual void HandleSnailRotation()
     {
-        if (_snail == null || _snail.Movable.IsReducing || !GameManager.AcceptMovementInput)
+        // The desired rotation is all zero until the first late update sets it.
+        if (_snail == null || _snail.Movable.IsReducing || !GameManager.AcceptMovementInput || _desiredRotation.Equals(default(Quaternion)))
         {
             return;
         }
@@ -150,6 +155,10 @@ public class ConfinedSniperModeCameraController : SniperModeCameraController, IA
         // Project forward onto the snail's up plane
         var up = _snail.transform.up;
         var projectedForward = Vector3.ProjectOnPlane(forward, up).normalized;
+        if (projectedForward == Vector3.zero)
+        {
+            return;
+        }
 
         // Apply rotation to snail
         _desiredRotation = Quaternion.LookRotation(projectedForward, up);
@@ -157,7 +166,8 @@ public class ConfinedSniperModeCameraController : SniperModeCameraController, IA
 
     protected virtual void HandleSnailRotation()
     {
-        if (_snail == null || _snail.Movable.IsReducing || !GameManager.AcceptMovementInput)
+        // The desired rotation is all zero until the first late update sets it.
+        if (_snail == null || _snail.Movable.IsReducing || !GameManager.AcceptMovementInput || _desiredRotation.Equals(default(Quaternion)))
         {
             return;
         }

@@ -286,6 +286,7 @@ public class Health : Photon.MonoBehaviour, IPunObservable {
 					_healthRegenPaused = true;
 					if (_healthRegenDelayCoroutine != null) {
 						StopCoroutine(_healthRegenDelayCoroutine);
+						_healthRegenDelayCoroutine = null;
 					}
 					if (_hotCoroutine != null) {
 						StopCoroutine(_hotCoroutine);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -108,9 +109,18 @@ public class NetworkedSnailController : Photon.PunBehaviour
     {
         if(Utils.MonoBehaviourSingleton<GameModeUIManager>.IsInstantiated && otherPlayer == _lockedOnBy)
         {
-            Utils.MonoBehaviourSingleton<GameModeUIManager>.Instance.LockIndicator.LockedOnUpdated(false);
             _lockedOnBy = null;
+            Utils.MonoBehaviourSingleton<GameModeUIManager>.Instance.LockIndicator.LockedOnUpdated(IsLockedOnByAnyone());
         }
+    }
+
+    /// <summary>
+    /// Each opponent's lock is held on that opponent's snail, so the indicator stays while any of
+    /// them still holds one.
+    /// </summary>
+    private static bool IsLockedOnByAnyone()
+    {
+        return FindObjectsOfType<NetworkedSnailController>().Any(snail => snail._lockedOnBy != null);
     }
 
     public void SendLockedOnRPC(PhotonPlayer player, bool isLockedOn)
@@ -137,7 +147,7 @@ public class NetworkedSnailController : Photon.PunBehaviour
 
         if(Utils.MonoBehaviourSingleton<GameModeUIManager>.IsInstantiated)
         {
-            Utils.MonoBehaviourSingleton<GameModeUIManager>.Instance.LockIndicator.LockedOnUpdated(isLockedOn);
+            Utils.MonoBehaviourSingleton<GameModeUIManager>.Instance.LockIndicator.LockedOnUpdated(IsLockedOnByAnyone());
         }
     }
 }

@@ -50,6 +50,8 @@ public class OrbitCameraController : CameraModeController
         _boomArmPivot.transform.eulerAngles = rot;
         _boomArmPivot.transform.Rotate(Vector3.right, angle, Space.Self);
 
+        // The zoom update reads the distances, so they take the reset distance too.
+        _distance = _desiredDistance = distance;
         transform.localPosition = new Vector3(0, 0, -distance);
     }
 

@@ -173,6 +173,11 @@ public class SnailController : Photon.MonoBehaviour, IPlayer
     private void OnDestroy()
     {
         EmoteBroadcaster.EmoteTriggered -= OnEmoteBroadcasted;
+        // A remote snail destroyed before the match starts must not be set up when it starts.
+        if (GameManager.IsInstantiated)
+        {
+            GameManager.Instance.OnMatchStarted -= SetupRemoteBattleSnail;
+        }
     }
 
     private void CachePhotonViewInfo()

@@ -13,7 +13,7 @@ public class TargetableController : MonoBehaviour {
 	/// <summary>
 	/// Sorts the shared list by distance and returns the entry after the current one, wrapping to
 	/// the start. With distances A=2, B=5, C=9, current B gives C, and current C gives A. An
-	/// unknown or null current gives the closest. An empty list throws.
+	/// unknown or null current gives the closest. An empty list gives null.
 	/// </summary>
 	public static TargetableController NextClosestTargetable(TargetableController currentTargetable, Vector3 position) {
 		Targetables = Targetables.OrderBy(targetable => Vector3.Distance(position, targetable.transform.position)).ToList();
@@ -22,7 +22,7 @@ public class TargetableController : MonoBehaviour {
 		if (index >= Targetables.Count) {
 			index = 0;
 		}
-		return Targetables[index];
+		return Targetables.Count == 0 ? null : Targetables[index];
 	}
 
 	private void Start() {

@@ -84,5 +84,7 @@ public class TombstoneController : MonoBehaviour
 			_container.localPosition = Vector3.Lerp(startPos, endpos, Mathf.SmoothStep(0f, 1f, t));
 			yield return null;
 		}
+		// The steps can skip past t = 1, so the stone is set at its end position here.
+		_container.localPosition = endpos;
 	}
 }

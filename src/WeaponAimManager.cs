@@ -129,7 +129,7 @@ public class WeaponAimManager : MonoBehaviour, IAffectsAccuracy {
 
     /// <summary>
     /// The horizontal pivot wins if both want the sniper camera. With worldPositionStays true,
-    /// toPosition keeps its world pose.
+    /// toPosition keeps its world rotation and is placed at offset from the pivot.
     /// </summary>
     public void PositionOnPivot(Transform toPosition, Vector3 offset) {
         Transform parent = transform;
@@ -141,6 +141,7 @@ public class WeaponAimManager : MonoBehaviour, IAffectsAccuracy {
         }
 
         toPosition.SetParent(parent, true);
+        toPosition.localPosition = offset;
     }
 
     public void LoadProfile(WeaponProfile profile) {

@@ -314,6 +314,66 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AHitPausesRegenAgainAfterTheSnailDiedDuringARegenDelay()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PhotonPlayer rival = EnterBattle();
+            Health health = Mine.health;
+            DamageableController damageable = Mine.GetComponent<DamageableController>();
+            Vector3 hitPoint = Mine.transform.position + Vector3.forward;
+            PhotonServer.SendRpc(rival, Mine.photonView.viewID, "DamagedRPC", 30f, rival, hitPoint);
+            PhotonServer.SendRpc(rival, Mine.photonView.viewID, "DamagedRPC", 500f, rival, hitPoint);
+            UnityHost.RunFrames(1);
+            Assert.True(health.IsDead);
+            Assert.True(UnityHost.RunUntil(() => health.IsAtMaxHealth && GameManager.AcceptMovementInput, 300));
+            UnityHost.RunFrames(2);
+            Assert.True(UnityHost.RunUntil(() => damageable.enabled, 300));
+
+            PhotonServer.SendRpc(rival, Mine.photonView.viewID, "DamagedRPC", 30f, rival, hitPoint);
+            UnityHost.RunFrames(60);
+            Assert.Equal("70", Text("HealthBar/Value"));
+        }
+
+        [Fact]
+        public void ARemoteSnailWhoseOwnerLeftBeforeTheMatchStartsIsNotSetUpWhenItStarts()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            MatchTests.BootToLobby();
+            RegisterLevel(null);
+            MatchTests.EnterMatchRoom();
+            PhotonPlayer leaver = MatchTests.AddRival("Leaver");
+            PhotonServer.Instantiate(leaver, "Snail", new Vector3(5f, 0.5f, 20f), Quaternion.identity);
+            PhotonPlayer rival = MatchTests.AddRival("Rival");
+            PhotonServer.Instantiate(rival, "Snail", new Vector3(0f, 0.5f, 20f), Quaternion.identity);
+            UnityHost.RunFrames(3);
+            Assert.False(GameManager.Instance.GameMode.MatchHasStarted);
+            PhotonServer.RemovePlayer(leaver);
+            UnityHost.RunFrames(3);
+
+            Assert.True(UnityHost.RunUntil(() => GameManager.Instance.GameMode.MatchHasStarted, 1000));
+            UnityHost.RunFrames(1);
+            Assert.Equal(LayerMask.NameToLayer("Enemy"), Remote(rival).gameObject.layer);
+            Assert.Equal(Constants.TeamConstants.OpponentColor, Remote(rival).transform.Find("HealthBar/Fill").GetComponent<Image>().color);
+        }
+
+        [Fact]
+        public void AnObjectPlacedOnTheWeaponsPivotSitsAtTheOffset()
+        {
+            WeaponAimManager aim = Object.Instantiate(Resources.Load<GameObject>("Cannon")).GetComponent<WeaponAimManager>();
+            aim.transform.position = new Vector3(1f, 2f, 3f);
+            Transform sniperCam = Add<Transform>("SniperCam", new Vector3(20f, 0f, 0f));
+            aim.PositionOnPivot(sniperCam, new Vector3(0f, 0.5f, 0.2f));
+            Assert.Same(aim.transform, sniperCam.parent);
+            Assert.Equal(new Vector3(1f, 2.5f, 3.2f), sniperCam.position);
+        }
+
+        [Fact]
         public void ASnailThatLeavesTheLevelIsKilled()
         {
             if (RunInFreshProgram())
