@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -31,6 +32,14 @@ namespace Game.Tests
                 KoEvents.RegisterEventListener(name, this, e => _events.Add(e.eventName.Split(':')[1] + " " + Describe(e)));
             }
             return new GameObject("Mail").AddComponent<KoMailMan>();
+        }
+
+        /// <summary>The inbox started over a save file that holds the given text.</summary>
+        private KoMailMan StartMailMan(string save)
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "KoSaveSystem.json"), save);
+            return StartMailMan();
         }
 
         private static string Describe(EventParamsInfo e)
@@ -124,9 +133,7 @@ namespace Game.Tests
             {
                 return;
             }
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "KoSaveSystem.json"), "{\"KoMailMan:persistentLetters\": [");
-            KoMailMan mail = StartMailMan();
+            KoMailMan mail = StartMailMan("{\"KoMailMan:persistentLetters\": [");
 
             Assert.Equal(new[] { false, true }, KoModuleLoader.instance.loadedModules.Where(c => c.module is KoSaveSystem || c.module is KoMailMan).Select(c => c.isSuccessful));
             Assert.Empty(mail.allSortedMail);
@@ -248,6 +255,65 @@ namespace Game.Tests
             Assert.Equal(new[] { true, false, true, false, true, false }, results);
             Assert.Empty(mail.allSortedMail);
             Assert.Equal(new[] { "mailAdded sorry_title", "rewardAwarded coins=50", "rewardAwarded gems=5", "mailRemoved sorry_title" }, _events);
+        }
+
+        [Fact]
+        public void ALetterClaimedBeforeTheModulesLoadStillAwardsItsRewards()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            KoEvents.RegisterEventListener(KoRewardManager.EVENT_REWARD_AWARDED, this, e => _events.Add(Describe(e)));
+            var gift = Letter("Gift");
+            KoMailMan.ApplyMailOptionsToLetter(gift, new Dictionary<string, object> { { "rewards", "[{\"Item\":\"coins\",\"Value\":\"50\"}]" } });
+            var results = new List<bool>();
+
+            gift.ClaimLetter(results.Add);
+
+            Assert.Equal(new[] { true }, results);
+            Assert.Equal(new[] { "coins=50" }, _events);
+            Assert.True(gift.isClaimed && !gift.isClaimable);
+        }
+
+        [Fact]
+        public void ABuiltExpirationReadsTheSameUnderAnotherCultureAndStaysUtc()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                var builder = new BasicMailLetterBuilder { expiration = new DateTime(2100, 1, 2, 3, 4, 5, DateTimeKind.Utc) };
+                string json = KoTextTools.jsonSerializer.Serialize(builder.payload);
+                CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+                var letter = new BasicMailLetter();
+                KoMailMan.ApplyMailOptionsToLetter(letter, KoTextTools.jsonSerializer.Deserialize<Dictionary<string, object>>(json));
+                var direct = new BasicMailLetter();
+                KoMailMan.ApplyMailOptionsToLetter(direct, builder.payload);
+
+                foreach (DateTime? expiration in new[] { builder.expiration, letter.expirationTime, direct.expirationTime })
+                {
+                    Assert.Equal(new DateTime(2100, 1, 2, 3, 4, 5), expiration);
+                    Assert.Equal(DateTimeKind.Utc, expiration.Value.Kind);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void ANullLetterInTheSaveIsDroppedAndTheRestLoad()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            KoMailMan mail = StartMailMan("{\"KoMailMan:persistentLetters\": [null, {\"title\": \"Kept\"}]}");
+
+            Assert.True(KoModuleLoader.instance.loadedModules.Single(c => c.module is KoMailMan).isSuccessful);
+            Assert.Equal(new[] { "Kept" }, mail.allSortedMail.Cast<BasicMailLetter>().Select(l => l.title));
         }
 
         [Fact]

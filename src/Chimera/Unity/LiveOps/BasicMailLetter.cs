@@ -139,9 +139,8 @@ namespace Chimera.Unity.LiveOps
     public virtual void ClaimLetter(MailActionResultCallback callback)
     {
       var wasClaimed = false;
-      // Rewards are granted only if the reward manager already exists; if it doesn't, none are
-      // given.
-      if(this.isClaimable && !this.isClaimed && this.rewards != null && KoRewardManager.exists)
+      // The reward manager is constructed if it doesn't exist yet, so the rewards are always given.
+      if(this.isClaimable && !this.isClaimed && this.rewards != null)
       {
         wasClaimed = true;
         
@@ -150,8 +149,6 @@ namespace Chimera.Unity.LiveOps
           rewardMan.Award(nextReward);
       }
 
-      // The letter is marked claimed even when nothing was awarded, so a failed claim cannot be
-      // retried.
       this.isClaimable = false;
       this.isClaimed = true;
 

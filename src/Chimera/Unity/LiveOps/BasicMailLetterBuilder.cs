@@ -2,6 +2,7 @@ namespace Chimera.Unity.LiveOps
 {
   using System;
   using System.Collections.Generic;
+  using System.Globalization;
   using Chimera.Core;
   using Chimera.Core.Localization;
   using Version = Chimera.Core.Version;
@@ -109,13 +110,12 @@ namespace Chimera.Unity.LiveOps
         if(expirationObj is DateTime)
           return (DateTime)expirationObj;
 
-        return expirationObj != null ? DateTime.Parse(expirationObj.ToString()) : (DateTime?)null;
+        return expirationObj != null ? DateTime.Parse(expirationObj.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) : (DateTime?)null;
       }
       set
       {
-        // The string uses the current culture, so DateTime.Parse reads it back reliably only under
-        // the same culture.
-        this.payload["expiration"] = value.HasValue ? value.ToString() : null;
+        // The round-trip form reads back the same under any culture and keeps the time's kind (UTC).
+        this.payload["expiration"] = value.HasValue ? value.Value.ToString("o", CultureInfo.InvariantCulture) : null;
       }
     }
 

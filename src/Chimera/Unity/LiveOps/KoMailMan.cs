@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Chimera.Core;
@@ -298,14 +299,12 @@ namespace Chimera.Unity.LiveOps
                     continue;
                 }
 
-                // A null letter gets here too, so letter.guid would throw before RemoveAt.
-                AddLetterGuidToIgnoreList(letter.guid);
-
                 // i-- offsets the shift from RemoveAt, so the next element is not skipped.
                 m_persistentLetters.RemoveAt(i--);
 
                 if (letter != null)
                 {
+                    AddLetterGuidToIgnoreList(letter.guid);
                     KoEvents.DispatchEventWithNamedParameters(
                         EVENT_MAIL_REMOVED,
                         PARAM_LETTER, letter);
@@ -321,12 +320,11 @@ namespace Chimera.Unity.LiveOps
                     continue;
                 }
 
-                AddLetterGuidToIgnoreList(letter.guid);
-
                 m_nonPersistentLetters.RemoveAt(i--);
 
                 if (letter != null)
                 {
+                    AddLetterGuidToIgnoreList(letter.guid);
                     KoEvents.DispatchEventWithNamedParameters(
                         EVENT_MAIL_REMOVED,
                         PARAM_LETTER, letter);
@@ -546,13 +544,13 @@ namespace Chimera.Unity.LiveOps
                     {
                         mutableLetter.expirationTime = (DateTime)expirationTime;
                     }
-                    else
+                    else if (expirationTime != null)
                     {
                         DateTime dt;
 
-                        // A value that cannot be parsed leaves the expiration as it was. A null
-                        // value throws at ToString.
-                        if (DateTime.TryParse(expirationTime.ToString(), out dt))
+                        // A value that cannot be parsed, or a null one, leaves the expiration as
+                        // it was.
+                        if (DateTime.TryParse(expirationTime.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out dt))
                         {
                             mutableLetter.expirationTime = dt;
                         }
@@ -589,7 +587,7 @@ namespace Chimera.Unity.LiveOps
                         // later option never shows the letter again.
                         mutableLetter.isHidden = mutableLetter.isHidden || ChimeraConstants.gameVersion < (Version)minimumVersion;
                     }
-                    else
+                    else if (minimumVersion != null)
                     {
                         Version version = new Version(minimumVersion.ToString());
                         mutableLetter.isHidden = mutableLetter.isHidden || ChimeraConstants.gameVersion < version;
@@ -604,7 +602,7 @@ namespace Chimera.Unity.LiveOps
                     {
                         mutableLetter.isHidden = mutableLetter.isHidden || ChimeraConstants.gameVersion > (Version)maximumVersion;
                     }
-                    else
+                    else if (maximumVersion != null)
                     {
                         Version version = new Version(maximumVersion.ToString());
                         mutableLetter.isHidden = mutableLetter.isHidden || ChimeraConstants.gameVersion > version;
@@ -619,7 +617,7 @@ namespace Chimera.Unity.LiveOps
                     {
                         mutableLetter.rewards = new List<KoReward>(rewards as IEnumerable<KoReward>).AsReadOnly();
                     }
-                    else
+                    else if (rewards != null)
                     {
                         // A list that fails to deserialize throws here. Unlike localization, this
                         // is not caught.
@@ -639,7 +637,7 @@ namespace Chimera.Unity.LiveOps
                     {
                         platforms = platformsArg as IList<string>;
                     }
-                    else
+                    else if (platformsArg != null)
                     {
                         platforms = KoTextTools.jsonSerializer.Deserialize<List<string>>(platformsArg.ToString());
                     }
@@ -658,7 +656,7 @@ namespace Chimera.Unity.LiveOps
                     {
                         mutableLetter.isDeletable = (bool)deletable;
                     }
-                    else
+                    else if (deletable != null)
                     {
                         bool value = false;
 
@@ -692,7 +690,7 @@ namespace Chimera.Unity.LiveOps
                     {
                         mutableLetter.links = new List<MailLetterLink>(links as IEnumerable<MailLetterLink>).AsReadOnly();
                     }
-                    else
+                    else if (links != null)
                     {
                         mutableLetter.links = KoTextTools.jsonSerializer.Deserialize<List<MailLetterLink>>(links.ToString()).AsReadOnly();
                     }
