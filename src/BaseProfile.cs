@@ -26,6 +26,7 @@ public abstract class BaseProfile
 	{
 		this.gameItem = otherProfile.gameItem;
 		this._attributes = otherProfile._attributes;
+		ProfileType = otherProfile.ProfileType;
 
 		LoadFromGameItem();
 		SetAttributes();

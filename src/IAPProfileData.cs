@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// In-app purchase definition; IsConsumable is a property, so FromJson never sets it.
+/// In-app purchase definition read from JSON.
 /// </summary>
 public class IAPProfileData : BaseProfileData
 {
@@ -12,5 +12,5 @@ public class IAPProfileData : BaseProfileData
         return JsonUtility.FromJson<IAPProfileData>(json);
     }
 
-    public bool IsConsumable { get; protected set; }
+    public bool IsConsumable;
 }

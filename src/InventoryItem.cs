@@ -25,17 +25,17 @@ public class InventoryItem {
 		Expiration = item.Expiration;
 		PurchaseDate = item.PurchaseDate;
 		ItemInstanceId = item.ItemInstanceId;
+		Data = new Dictionary<string, string>();
 		//item.CustomData can sometimes be null
 		if (item.CustomData != null) {
 			// Keeps the SDK item's own dictionary rather than a copy. When CustomData is null,
-			// Data stays null.
+			// Data stays empty.
 			Data = item.CustomData;
 		}
 	}
 
 	/// <summary>
-	/// Data is copied entry by entry, so the two items don't share it. The source's Data must not
-	/// be null.
+	/// Data is copied entry by entry, so the two items don't share it.
 	/// </summary>
 	public InventoryItem(InventoryItem item) {
 		GameItemId = item.GameItemId;
@@ -43,6 +43,7 @@ public class InventoryItem {
 		ItemType = item.ItemType;
 		RemainingUses = item.RemainingUses;
 		Expiration = item.Expiration;
+		PurchaseDate = item.PurchaseDate;
 		Data = new Dictionary<string, string>();
 		foreach (var kvp in item.Data) {
 			Data.Add(kvp.Key, kvp.Value);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -31,7 +32,8 @@ public class LoadoutController : MonoBehaviour {
 			}
 			var rends = GetComponentsInChildren<Renderer>();
 			if (rends != null && rends.Length > 0) {
-				_renderers.AddRange(rends);
+				// The object's own renderer is among its children's, so it is not added twice.
+				_renderers.AddRange(rends.Where(r => r != rend));
 			}
 		}
 		return _renderers;

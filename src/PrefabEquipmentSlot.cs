@@ -10,7 +10,7 @@ public class PrefabEquipmentSlot : EquipmentSlot {
 		if (p != null && p is ProfileWithPrefab) {
 			return Equip(p);
 		}
-		throw new ArgumentException(string.Format("{0} does not have a prefab to isntantiate", p.GameItemId));
+		throw new ArgumentException(string.Format("{0} does not have a prefab to isntantiate", p?.GameItemId));
 	}
 
 	/// <summary>

@@ -22,7 +22,7 @@ public class SkinEquipmentSlot : EquipmentSlot {
 		if (p != null && p is ProfileWithSkin) {
 			return Equip(p);
 		}
-		throw new ArgumentException(string.Format("{0} does not have a material to swap with", p.GameItemId));
+		throw new ArgumentException(string.Format("{0} does not have a material to swap with", p?.GameItemId));
 	}
 
 	/// <summary>

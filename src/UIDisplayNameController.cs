@@ -13,7 +13,7 @@ public class UIDisplayNameController : MonoBehaviour
     private void Awake()
     {
         // Subscribes only when no gamer tag is known yet. The handler unsubscribes itself after
-        // the first successful fetch.
+        // the first successful fetch, or at destroy.
         if (UserManager.CurrentUser == null || string.IsNullOrEmpty(UserManager.CurrentUser.GamerTag))
         {
             UserManager.UserInfoFetchSucceeded += OnUserInfoFetchSucceeded;
@@ -32,5 +32,10 @@ public class UIDisplayNameController : MonoBehaviour
         {
             _displayName.text = user.TitleInfo.DisplayName;
         }
+    }
+
+    private void OnDestroy()
+    {
+        UserManager.UserInfoFetchSucceeded -= OnUserInfoFetchSucceeded;
     }
 }

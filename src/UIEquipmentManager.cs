@@ -88,8 +88,9 @@ public class UIEquipmentManager : MonoBehaviour
             EquipmentManager.Loadout.LoadoutChanged -= UpdatePreviewWhenLoadoutChanges;
         }
 
-        // Shown is subscribed in SetupListeners but not removed here.
+        _keyToggledUI.Shown -= OnToggledOn;
         _keyToggledUI.Hidden -= OnToggledOff;
+        UserInventoryManager.FetchInventorySucceeded -= PopulateLists;
         if (_equipmentList != null) {
             _equipmentList.ItemSelected -= ItemSelected;
         }

@@ -24,8 +24,8 @@ public class UIEquipmentTabsController : MonoBehaviour
 
     private void Awake()
     {
-        _inventoryButton.onClick.AddListener(SwitchToInventoryTab);
-        _shopButton.onClick.AddListener(SwitchToShopTab);
+        _inventoryButton.onClick.AddListener(() => SwitchToTab(UIEquipmentTab.Inventory));
+        _shopButton.onClick.AddListener(() => SwitchToTab(UIEquipmentTab.ItemShop));
     }
 
     public void SwitchToTab(UIEquipmentTab tab)

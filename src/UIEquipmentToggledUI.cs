@@ -36,7 +36,7 @@ public class UIEquipmentToggledUI : KeyToggledUI
         }
         else
         {
-            base.Show();
+            base.Show(force);
         }
 
         _preview.SetActive(true);

@@ -13,6 +13,7 @@ public class UINewsPlate : MonoBehaviour
     [SerializeField] private Image _image;
 
     private string _fileId;
+    private Sprite _sprite;
 
     public void Populate(TitleNewsData titleNewsData)
     {
@@ -45,7 +46,8 @@ public class UINewsPlate : MonoBehaviour
         var rect = new Rect(0f, 0f, texture.width, texture.height);
 
         // Pivot at the centre and 100 pixels per unit.
-        _image.sprite = Sprite.Create(texture, rect, Vector2.one * 0.5f, 100);
+        _sprite = Sprite.Create(texture, rect, Vector2.one * 0.5f, 100);
+        _image.sprite = _sprite;
         _loadingOverlay.SetActive(false);
     }
 
@@ -60,5 +62,16 @@ public class UINewsPlate : MonoBehaviour
         RemoteFileManager.FileFetchFailed -= OnRemoteFileFetchFailed;
 
         _loadingOverlay.SetActive(false);
+    }
+
+    private void OnDestroy()
+    {
+        RemoteFileManager.FileFetched -= OnRemoteFileFetched;
+        RemoteFileManager.FileFetchFailed -= OnRemoteFileFetchFailed;
+        if (_sprite != null)
+        {
+            Destroy(_sprite.texture);
+            Destroy(_sprite);
+        }
     }
 }

@@ -160,10 +160,10 @@ public class WeaponProfile : ProfileWithPrefab
 		{
 			foreach (string damageReduction in data.DamageReductions.Split(new char[] { ',' }))
 			{
-				// float.Parse uses the current culture's number format. An empty or malformed
-				// entry, such as one left by a trailing comma, throws FormatException out of the
-				// constructor.
-				DamageableSettings.Add(float.Parse(damageReduction));
+				// Parsed with the invariant culture, as the data writes dot decimals. An empty or
+				// malformed entry, such as one left by a trailing comma, throws FormatException out
+				// of the constructor.
+				DamageableSettings.Add(float.Parse(damageReduction, System.Globalization.CultureInfo.InvariantCulture));
 			}
 		}
 		else

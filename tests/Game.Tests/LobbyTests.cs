@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Example;
 using Lobby;
@@ -496,7 +497,7 @@ namespace Game.Tests
             Assert.False(panel.activeSelf || preview.activeSelf);
             equipment.Show();
             Assert.True(inventoryTab.activeSelf);
-            Assert.Equal(new[] { UIEquipmentTab.Inventory, UIEquipmentTab.Inventory }, switched);
+            Assert.Equal(new[] { UIEquipmentTab.Inventory, UIEquipmentTab.ItemShop, UIEquipmentTab.Inventory }, switched);
         }
 
         private class CoinStore
@@ -704,6 +705,53 @@ namespace Game.Tests
             Assert.True(UserInventoryManager.HasGameItem("bundle_garden_pack"));
             Assert.True(UserInventoryManager.HasGameItem("helmet_flower_crown"));
             Assert.False(UserInventoryManager.HasGameItem("bundle_founders_pack"));
+        }
+
+        [Fact]
+        public void ProfilesParseTheirDataOnAnyLocaleAndCopiesKeepTheirTypeAndData()
+        {
+            var pack = new GameItem { GameItemId = "iap_gp_small", ItemType = "inAppPurchase", CustomData = "{\"IsConsumable\":true}", CurrencyBundle = new Dictionary<Enums.CurrencyType, uint>() };
+            BaseProfile copy = new IAPProfile(pack).Clone();
+            Assert.Equal(Constants.ItemType.inAppPurchase, copy.ProfileType);
+            Assert.True(((IAPProfile)copy).IsConsumable);
+            Assert.Empty(new InventoryItem(new InventoryItem(new PlayFab.ClientModels.ItemInstance { ItemId = "helmet_viking" })).Data);
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var cannon = new WeaponProfile(new GameItem { GameItemId = "weapon_cannon", ItemType = "weapon", CustomData = PlayFabTitle.FindCatalogItem(null, "weapon_cannon").CustomData });
+                Assert.Equal(new[] { 0.5f, 0.25f }, cannon.DamageableSettings);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void ADisplayNameAndNewsPlatesDestroyedBeforeTheirFetchesEndAreNotWrittenByThem()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PlayFabTitle.AddAccount(SystemInfo.deviceUniqueIdentifier, "Shelly");
+            TextMeshProUGUI shownName = Add<TextMeshProUGUI>("Name");
+            Build<UIDisplayNameController>("DisplayName", ("_displayName", shownName));
+            BootToLobby();
+            Assert.False(shownName);
+            Assert.Equal("", shownName.text);
+
+            Transform container = new GameObject("Plates").transform;
+            Build<UINewsDisplay>("News", ("_toggledUI", Add<ToggledUI>("NewsPanel")), ("_newsPlatePrefab", Resources.Load<UINewsPlate>("GUI/UI_NewsPlate")),
+                ("_loadingSpinner", new GameObject("Spinner")), ("_container", container));
+            var images = new List<Image>();
+            TitleNewsManager.Fetched += news => images.Add(container.GetComponentInChildren<Image>());
+            TitleNewsManager.Fetch();
+            Assert.True(UnityHost.RunUntil(() => images.Count == 2 && container.GetComponentInChildren<Image>().sprite != null, 20));
+            Assert.False(images[0]);
+            Assert.Null(images[0].sprite);
         }
     }
 }

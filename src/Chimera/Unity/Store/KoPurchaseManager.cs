@@ -821,7 +821,7 @@ namespace Chimera.Unity.Store
         {
             var item = epi.GetParameter<KoPurchaseItem>(0, null);
             var result = epi.GetParameter<KoPurchaseResult>(1);
-            var isForIAP = !String.IsNullOrEmpty(item.UnmodifiedCost.iapID);
+            var isForIAP = !String.IsNullOrEmpty(item?.UnmodifiedCost.iapID);
 
             if (automaticallyClaimRepeatables && KoRewardManager.exists)
             {
