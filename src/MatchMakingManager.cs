@@ -153,12 +153,14 @@ public static class MatchMakingManager
             _joinRandomRoomRoutine = null;
             
         }
+        PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= RetryJoinRandomRoom;
  
         // This also covers a join that is still in progress. Without it, a room joined late would
-        // keep the player there after they quit.
+        // keep the player there after they quit; a join that fails leaves no room to leave.
         if (PhotonConnectionManager.Instance.IsJoiningOrHasJoinedRoom)
         {
             PhotonConnectionManager.Instance.LeftRoom += OnLeftRoomFromMatchMaking;
+            PhotonConnectionManager.Instance.PhotonJoinRoomFailed += OnLeftRoomFromMatchMaking;
             PhotonConnectionManager.Instance.LeaveRoom();
         }
         else
@@ -170,6 +172,7 @@ public static class MatchMakingManager
     private static void OnLeftRoomFromMatchMaking()
     {
         PhotonConnectionManager.Instance.LeftRoom -= OnLeftRoomFromMatchMaking;
+        PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= OnLeftRoomFromMatchMaking;
         GameManager.Instance.LoadLobby(Enums.LobbySpawn.MatchmakingGate);
 
         // If EnterMatchmaking never ran, this measures from startup, because _matchingTimer starts
@@ -318,6 +321,7 @@ public static class MatchMakingManager
     {
         PhotonConnectionManager.Instance.JoinedRoom -= JoinedRoom;
         PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= JoinRoomFailed;
+        PhotonConnectionManager.Instance.PhotonJoinRoomFailed -= RetryJoinRandomRoom;
     }
 
     private static void JoinRoomFailed()
@@ -536,6 +540,10 @@ public static class MatchMakingManager
                 // Removing the handler before adding it keeps a single retry subscription across
                 // repeated joins.
                 PhotonConnectionManager.Instance.PhotonJoinRoomFailed += RetryJoinRandomRoom;
+                // A join that succeeds drops the retry, so a later failed join elsewhere does not
+                // start a new search.
+                PhotonConnectionManager.Instance.JoinedRoom -= JoinedRoom;
+                PhotonConnectionManager.Instance.JoinedRoom += JoinedRoom;
 
                 RoomInfo randomRoom = roomList.RandomValue();
                 PhotonConnectionManager.Instance.JoinRoom(randomRoom.Name);

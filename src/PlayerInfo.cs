@@ -17,6 +17,7 @@ public class PlayerInfo
         // JsonUtility cannot serialize a Dictionary, so the kill counts travel as two parallel
         // lists and are rebuilt here; both lists must have the same length and order.
         PlayerInfo pInfo = JsonUtility.FromJson<PlayerInfo>(json);
+        pInfo.playerKillCount = new Dictionary<string, int>();
         int count = pInfo.playersKilled.Count;
         for (int i = 0; i < count; i++)
         {
@@ -83,8 +84,8 @@ public class PlayerInfo
     }
 
     /// <summary>
-    /// Merges an incoming update: score, damage and shots accumulate, while hits, kills and the
-    /// rest are replaced by the newer values.
+    /// Merges an incoming update: score, damage and shots accumulate, while hits, kills, deaths,
+    /// streaks, captures and kill counts are replaced by the newer values.
     /// </summary>
     public void Update(PlayerInfo newInfo)
     {
@@ -99,6 +100,15 @@ public class PlayerInfo
         shots += newInfo.shots;
         hits = newInfo.hits;
         kills = newInfo.kills;
+        deaths = newInfo.deaths;
+        killStreakCount = newInfo.killStreakCount;
+        doubleKills = newInfo.doubleKills;
+        highestKillStreak = newInfo.highestKillStreak;
+        killStreak = newInfo.killStreak;
+        killStreaks = newInfo.killStreaks;
+        playerKillCount = newInfo.playerKillCount;
+        flagCaptures = newInfo.flagCaptures;
+        numKillStreaks = newInfo.numKillStreaks;
 
         teamId = newInfo.teamId;
     }
@@ -133,7 +143,16 @@ public class PlayerInfoDataPacket
 
     public static PlayerInfoDataPacket FromJson(string json)
     {
-        return JsonUtility.FromJson<PlayerInfoDataPacket>(json);
+        PlayerInfoDataPacket packet = JsonUtility.FromJson<PlayerInfoDataPacket>(json);
+        // Each info goes through PlayerInfo.FromJson, which rebuilds its kill counts from the lists.
+        if (packet.playerInfoDatas != null)
+        {
+            foreach (var playerInfoData in packet.playerInfoDatas)
+            {
+                playerInfoData.playerInfo = PlayerInfo.FromJson(JsonUtility.ToJson(playerInfoData.playerInfo));
+            }
+        }
+        return packet;
     }
 
     /// <summary>
@@ -162,6 +181,11 @@ public class PlayerInfoDataPacket
 
     public string ToJson()
     {
+        // Each info's ToJson refreshes the lists that carry its kill counts.
+        foreach (var playerInfoData in playerInfoDatas)
+        {
+            playerInfoData.playerInfo.ToJson();
+        }
         return JsonUtility.ToJson(this);
     }
 

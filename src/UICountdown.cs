@@ -32,8 +32,8 @@ public class UICountdown : MonoBehaviourSingleton<UICountdown>
         _description.text = description;
 
         gameObject.SetActive(true);
-        // Earlier countdowns are not stopped, so overlapping calls run concurrently and both write
-        // the text.
+        // An earlier countdown stops, so it cannot write the text or hide the newer one.
+        StopAllCoroutines();
         StartCoroutine(Countdown(time, useInt));
     }
 

@@ -87,11 +87,13 @@ public class UIMatchmakingController : MonoBehaviour
     {
         TryStartGame();
         UpdatePlayerCount();
+        EmptyMatchTimeout();
     }
 
     private void PhotonPlayerDisconnected(PhotonPlayer player)
     {
         UpdatePlayerCount();
+        EmptyMatchTimeout();
     }
 
     private void UpdatePlayerCount()
@@ -135,6 +137,7 @@ public class UIMatchmakingController : MonoBehaviour
     {
         yield return new WaitForSeconds(_emptyRoomTimeoutLength);
 
+        _emptyMatchTimeoutRoutine = null;
         MatchMakingManager.RestartMatchmaking();
         ClearRoomInfo();
     }

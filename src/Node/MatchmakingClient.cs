@@ -69,7 +69,7 @@ namespace Node {
 
         public void LeaveMatchmaking()
         {
-            _joining = false;
+            UnlistenToRoomJoin();
             _manager.SendEvent(EventNames.LeaveMatchmaking, new LeaveMatchmakingRequest());
         }
 

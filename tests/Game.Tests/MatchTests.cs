@@ -352,7 +352,8 @@ namespace Game.Tests
             Assert.Equal(host, Sent("PlayerConnectedToGame").Single().TargetPlayer);
             PhotonServer.SendRpc(host, GameModeView, "TryStartMatchRPC");
             Assert.True(UnityHost.RunUntil(() => Active == "Garden" && Sent("RpcInitScoreRequest").Count == 1, 400));
-            var hostInfo = new PlayerInfo(host, "Game123Running") { score = 40, kills = 2, teamId = 1 };
+            var hostInfo = new PlayerInfo(host, "Game123Running") { score = 40, kills = 2, deaths = 3, teamId = 1 };
+            hostInfo.playerKillCount[Me.NickName] = 2;
             string scores = new PlayerInfoDataPacket(5, 40, new Dictionary<string, PlayerInfo> { { "Host", hostInfo } }).ToJson();
             PhotonServer.SendRpc(host, SyncerView, "RpcInitScoreResponse", scores);
             UnityHost.RunFrames(2);
@@ -362,6 +363,8 @@ namespace Game.Tests
             Assert.Equal(40, TeamManager.Instance.Teams[1].Score);
             Assert.Equal(40, PlayerInfoManager.Instance.Score("Host"));
             Assert.Equal(2, PlayerInfoManager.Instance.Kills("Host"));
+            Assert.Equal(3, PlayerInfoManager.Instance.Deaths("Host"));
+            Assert.Equal(2, PlayerInfoManager.Instance.GetPlayerInfoByName("Host").playerKillCount[Me.NickName]);
             Assert.Equal("5", Text(Hud, "AllyScore"));
             Assert.Equal("40", Text(Hud, "OpponentScore"));
         }
@@ -411,6 +414,73 @@ namespace Game.Tests
             Assert.True(UnityHost.RunUntil(() => PhotonNetwork.inRoom, 100));
             Assert.NotEqual(first, PhotonNetwork.room.Name);
             Assert.Equal("Matchmaking", Active);
+        }
+
+        [Fact]
+        public void ARoomLeftWithOnePlayerRestartsMatchmakingAfterAMinute()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            PlayFab.PlayFabTitle.TitleData["minimumStartingPlayers"] = "0";
+            BootToLobby();
+            EnterMatchRoom();
+            string first = PhotonNetwork.room.Name;
+            PhotonServer.RemovePlayer(AddRival("Rival"));
+            UnityHost.RunFrames(2);
+            float alone = Time.time;
+
+            Assert.True(UnityHost.RunUntil(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name != first, 1400));
+            Assert.InRange(Time.time - alone, 60f, 61f);
+            Assert.Equal(2, Received("EnterMatchmaking", false));
+        }
+
+        [Fact]
+        public void ARoomListJoinThatSucceededOrWasQuitStartsNoSearchOnALaterFailedJoin()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            BootToLobby();
+            var props = new Hashtable { { "Level", "Garden" }, { "GameMode", "TimedMatch" }, { "Started", false } };
+            PhotonServer.CreateRoom("Game123Open", new RoomOptions { MaxPlayers = 8, CustomRoomProperties = props, CustomRoomPropertiesForLobby = props.Keys.Cast<string>().ToArray() });
+            PhotonPlayer host = PhotonServer.AddPlayer("Host", null, "Game123Open");
+            PhotonConnectionManager.Instance.LeaveRoom();
+            UnityHost.RunFrames(5);
+            MatchMakingManager.JoinRandomOrCreateRoom(2f);
+            Assert.True(UnityHost.RunUntil(() => PhotonNetwork.inRoom, 100));
+
+            PhotonConnectionManager.Instance.JoinRoom("GoneRoom");
+            UnityHost.RunFrames(40);
+            Assert.False(PhotonNetwork.inRoom);
+
+            PhotonServer.RemovePlayer(host);
+            MatchMakingManager.JoinRandomOrCreateRoom(2f);
+            MatchMakingManager.QuitMatchMaking();
+            UnityHost.RunFrames(200);
+            Assert.Equal("Lobby", PhotonNetwork.room.Name);
+        }
+
+        [Fact]
+        public void LeavingTheQueueWhileTheAssignedRoomIsJoiningIgnoresThatJoinsFailure()
+        {
+            if (RunInFreshProgram())
+            {
+                return;
+            }
+            BootToLobby();
+            BattleButton.onClick.Invoke();
+            Assert.True(UnityHost.RunUntil(() => GameSettingsManager.Instance.RoomName.StartsWith("Match"), 200));
+            PhotonServer.CreateRoom(GameSettingsManager.Instance.RoomName, new RoomOptions { IsOpen = false });
+
+            MatchMakingManager.QuitMatchMaking();
+
+            Assert.True(UnityHost.RunUntil(() => Active == "Lobby" && PhotonNetwork.inRoom, 200));
+            UnityHost.RunFrames(20);
+            Assert.Equal("Lobby", PhotonNetwork.room.Name);
+            Assert.Equal(0, Received("EnterMatchmaking", true));
         }
 
         [Fact]
@@ -639,6 +709,9 @@ namespace Game.Tests
             Assert.Equal("Respawning", Text(countdown.transform, "Description"));
             UnityHost.RunFrames(25);
             Assert.Equal("1 sec", Text(countdown.transform, "Time"));
+            countdown.StartCountdown(2f, " sec", "Respawning");
+            UnityHost.RunFrames(20);
+            Assert.True(countdown.gameObject.activeSelf);
             Assert.True(UnityHost.RunUntil(() => !countdown.gameObject.activeSelf, 30));
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's JsonUtility: Unity's rules (public and [SerializeField] fields, no properties), on Newtonsoft.Json.
+// Stand-in for UnityEngine's JsonUtility: Unity's rules (public and [SerializeField] fields, no properties, no dictionaries), on Newtonsoft.Json.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +18,7 @@ namespace UnityEngine
                 for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
                 {
                     fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(Cloner.IsSerialized));
+                        .Where(f => Cloner.IsSerialized(f) && !typeof(System.Collections.IDictionary).IsAssignableFrom(f.FieldType)));
                 }
                 return fields;
             }
