@@ -859,7 +859,7 @@ namespace Snails
 
             bool started = room.CustomProperties.ContainsKey("Started") && (bool)room.CustomProperties["Started"];
 
-            double matchStartTime = (double)room.CustomProperties["MatchStartTime"];
+            double matchStartTime = room.CustomProperties.ContainsKey("MatchStartTime") ? (double)room.CustomProperties["MatchStartTime"] : 0;
 
             if (started && _startGameRoutine == null)
             {

@@ -415,10 +415,17 @@ namespace Chimera.Unity.LiveOps
             }
             finally
             {
-                // The finally block clears the flag when the coroutine ends or is stopped, so
+                // The finally block clears the flag when the coroutine ends, so
                 // EnqueueLetterWithExtraData can start a new one.
                 isHeartbeatRunning = false;
             }
+        }
+
+        private void OnDisable()
+        {
+            // A deactivated object's coroutines stop without their finally blocks, so the flag is
+            // cleared here and the next enqueue starts the heartbeat again.
+            isHeartbeatRunning = false;
         }
         
 
