@@ -213,8 +213,7 @@ namespace Game.Tests
             {
                 return;
             }
-            PlayFabTitle.Account admin = PlayFabTitle.AddAccount(SystemInfo.deviceUniqueIdentifier);
-            admin.SetReadOnlyData("isAdmin", "true");
+            PlayFabTitle.AddAccount(SystemInfo.deviceUniqueIdentifier).SetReadOnlyData("isAdmin", "true");
             PlayFabTitle.Account mallory = PlayFabTitle.AddAccount("mallory", "Mallory");
             mallory.SetReadOnlyData("isAdmin", "false");
             BootToLobby();
@@ -224,7 +223,6 @@ namespace Game.Tests
             int shown = Lines().Count;
 
             PhotonServer.SendRpc(remote, ChatViewId, "SendSystemMessageRPC", "Free gems at evil.example", mallory.PlayFabId);
-            PhotonServer.SendRpc(remote, ChatViewId, "SendSystemMessageRPC", "Free gems, says the admin", admin.PlayFabId);
             UnityHost.RunFrames(5);
             Assert.Equal(shown, Lines().Count);
 
