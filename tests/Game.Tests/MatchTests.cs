@@ -103,6 +103,16 @@ namespace Game.Tests
             UnityHost.RunFrames(2);
         }
 
+        /// <summary>From the hub's battle button until the API server assigns a match room, which the server has closed before the client joins it.</summary>
+        private static string QueueForAClosedAssignedRoom()
+        {
+            BattleButton.onClick.Invoke();
+            Assert.True(UnityHost.RunUntil(() => GameSettingsManager.Instance.RoomName.StartsWith("Match"), 200));
+            string closed = GameSettingsManager.Instance.RoomName;
+            PhotonServer.CreateRoom(closed, new RoomOptions { IsOpen = false });
+            return closed;
+        }
+
         /// <summary>Another player joins the room with a loadout and its game mode reports to the master.</summary>
         internal static PhotonPlayer AddRival(string name)
         {
@@ -184,10 +194,7 @@ namespace Game.Tests
                 return;
             }
             BootToLobby();
-            BattleButton.onClick.Invoke();
-            Assert.True(UnityHost.RunUntil(() => GameSettingsManager.Instance.RoomName.StartsWith("Match"), 200));
-            string closed = GameSettingsManager.Instance.RoomName;
-            PhotonServer.CreateRoom(closed, new RoomOptions { IsOpen = false });
+            string closed = QueueForAClosedAssignedRoom();
 
             Assert.True(UnityHost.RunUntil(() => PhotonNetwork.inRoom && PhotonNetwork.room.Name != "Lobby", 1000));
             UnityHost.RunFrames(20);
@@ -471,9 +478,7 @@ namespace Game.Tests
                 return;
             }
             BootToLobby();
-            BattleButton.onClick.Invoke();
-            Assert.True(UnityHost.RunUntil(() => GameSettingsManager.Instance.RoomName.StartsWith("Match"), 200));
-            PhotonServer.CreateRoom(GameSettingsManager.Instance.RoomName, new RoomOptions { IsOpen = false });
+            QueueForAClosedAssignedRoom();
 
             MatchMakingManager.QuitMatchMaking();
 
