@@ -31,7 +31,7 @@ public class UIChatController : MonoBehaviour
 
     private ChatMessage _lastSentMessage;
     private List<KeyValuePair<string, string>> _systemMessagesToValidate = new List<KeyValuePair<string, string>>();
-    private Queue<float> _timeStampsLastThreeMessages = new Queue<float>();
+    private Queue<float> _timeStampsLastTwoMessages = new Queue<float>();
     private Queue<ChatMessage> _chatMessageHistory = new Queue<ChatMessage>();
     private string _generalChannel = "general";
 
@@ -135,7 +135,7 @@ public class UIChatController : MonoBehaviour
     {
         // Count > 1 with Peek gives the older of the last two sends; for example sends at 0s and 2s
         // then a try at 5s is refused, since 5 - 0 < 9.
-        return _timeStampsLastThreeMessages.Count > 1 && Time.time - _timeStampsLastThreeMessages.Peek() < SECONDS_MUST_PASS_BEFORE_THIRD_MESSAGE;
+        return _timeStampsLastTwoMessages.Count > 1 && Time.time - _timeStampsLastTwoMessages.Peek() < SECONDS_MUST_PASS_BEFORE_THIRD_MESSAGE;
     }
 
     private bool IsCopyPasta(string message)
@@ -214,11 +214,11 @@ public class UIChatController : MonoBehaviour
     private void UpdateTimeStamps()
     {
         // Holds at most two timestamps, which SpammedTooMuch relies on when it peeks at the older.
-        if (_timeStampsLastThreeMessages.Count > 1)
+        if (_timeStampsLastTwoMessages.Count > 1)
         {
-            _timeStampsLastThreeMessages.Dequeue();
+            _timeStampsLastTwoMessages.Dequeue();
         }
-        _timeStampsLastThreeMessages.Enqueue(Time.time);
+        _timeStampsLastTwoMessages.Enqueue(Time.time);
     }
 
     private void DisplayPublicMessages(ChatMessage[] messages)
