@@ -80,7 +80,7 @@ public class ChatEmoteBubble : FadeableUI
             ChatMessage latestComment = messages.Last();
             // The kill switch text is broadcast over public chat and has to be kept out of the
             // bubble.
-            if (_photonView.owner.ID == latestComment.PhotonOwnerId && latestComment.Message != "KillSwitchCommand")
+            if (_photonView.owner.ID == latestComment.PhotonOwnerId && latestComment.Message != SystemMessageManager.KILL_SWITCH_MESSAGE)
             {
                 ShowChatMessage(latestComment.Message);
             }

@@ -62,7 +62,7 @@ public class UIChatBubble : UIBaseComponentController
         if (messages != null && messages.Length > 0)
         {
             ChatMessage latestComment = messages.Last();
-            if (_ownerPhotonView.owner.ID == latestComment.PhotonOwnerId && latestComment.Message != "KillSwitchCommand")
+            if (_ownerPhotonView.owner.ID == latestComment.PhotonOwnerId && latestComment.Message != SystemMessageManager.KILL_SWITCH_MESSAGE)
             {
                 ShowChatBubble(latestComment.Message);
             }

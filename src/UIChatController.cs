@@ -227,7 +227,7 @@ public class UIChatController : MonoBehaviour
         {
             if (!ChatManager.PlayerIsBlocked(messages[i].PlayfabId) && 
                 messages[i].Channel == _generalChannel &&
-                messages[i].Message != "KillSwitchCommand")
+                messages[i].Message != SystemMessageManager.KILL_SWITCH_MESSAGE)
             {
                 QueueChatMessage(messages[i]);
             }
