@@ -164,8 +164,7 @@ public class PhotonConnectionManager : Utils.PersistentMonoBehaviourSingleton<Ph
     {
         get
         {
-            bool joinedLobby = PhotonNetwork.connectionStateDetailed == ClientState.JoinedLobby;
-            return joinedLobby;
+            return PhotonNetwork.connectionStateDetailed == ClientState.JoinedLobby;
         }
     }
 
