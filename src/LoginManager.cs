@@ -197,22 +197,22 @@ public static class LoginManager
   {
     // Removing before adding means calling Init again never subscribes a handler twice. Removing a
     // handler that was never added does nothing.
-    _loginProxy.UserLoginSucceeded -= RaiseLoginSucceeded;
-    _loginProxy.UserLoginFailed -= RaiseLoginFailed;
+    _loginProxy.UserLoginSucceeded -= HandleLoginSucceeded;
+    _loginProxy.UserLoginFailed -= HandleLoginFailed;
     _loginProxy.UserAccountCreationSucceeded -= HandleAccountCreationSucceeded;
-    _loginProxy.UserAccountCreationFailed -= RaiseAccountCreationFailed;
+    _loginProxy.UserAccountCreationFailed -= HandleAccountCreationFailed;
 
     // Init must run before the first successful login. Otherwise the success handler writes to a
     // null field.
     _lastLoginMethodName = new PersistentString("LastLoginMethod", string.Empty);
 
-    _loginProxy.UserLoginSucceeded += RaiseLoginSucceeded;
-    _loginProxy.UserLoginFailed += RaiseLoginFailed;
+    _loginProxy.UserLoginSucceeded += HandleLoginSucceeded;
+    _loginProxy.UserLoginFailed += HandleLoginFailed;
     _loginProxy.UserAccountCreationSucceeded += HandleAccountCreationSucceeded;
-    _loginProxy.UserAccountCreationFailed += RaiseAccountCreationFailed;
+    _loginProxy.UserAccountCreationFailed += HandleAccountCreationFailed;
   }
 
-  private static void RaiseLoginSucceeded(string userId)
+  private static void HandleLoginSucceeded(string userId)
   {
     // Saves the type set by the most recent login call, stored as its enum name (LoginMethod.Steam
     // becomes "Steam"). If a second login starts before the first succeeds, the later type is the
@@ -220,7 +220,7 @@ public static class LoginManager
     _lastLoginMethodName.Value = _lastLoginMethodType.ToString();
   }
 
-  private static void RaiseLoginFailed(string error)
+  private static void HandleLoginFailed(string error)
   {
   }
 
@@ -228,7 +228,7 @@ public static class LoginManager
   {
   }
 
-  private static void RaiseAccountCreationFailed(string error)
+  private static void HandleAccountCreationFailed(string error)
   {
   }
 
