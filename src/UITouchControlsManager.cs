@@ -77,7 +77,7 @@ public class UITouchControlsManager : PersistentMonoBehaviourSingleton<UITouchCo
       return false;
 
     // Outside a match the fire button is hidden when the lobby weapon is none or display-only.
-    if ((object)EquipmentManager.Loadout.LobbyWeapon == (object)ProfileManager.NoWeaponProfile || EquipmentManager.Loadout.LobbyWeapon.IsDisplayOnly)
+    if (EquipmentManager.Loadout.LobbyWeapon == ProfileManager.NoWeaponProfile || EquipmentManager.Loadout.LobbyWeapon.IsDisplayOnly)
       return true;
 
     return false;
