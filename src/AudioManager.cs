@@ -41,8 +41,7 @@ public class AudioManager : MonoBehaviour
             if (_instance == null)
             {
                 GameObject g = new GameObject("AudioManager");
-                var a = g.AddComponent<AudioManager>();
-                _instance = a;
+                _instance = g.AddComponent<AudioManager>();
 
             }
 

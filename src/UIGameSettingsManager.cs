@@ -152,8 +152,7 @@ public class UIGameSettingsManager : MonoBehaviourSingleton<UIGameSettingsManage
   public void Close()
   {
     // Closing with unsaved changes shows the apply popup instead of hiding.
-    bool isAnyDirty = _isAnyDirty;
-    if (isAnyDirty)
+    if (_isAnyDirty)
     {
       NotifyCantClose();
     }
