@@ -70,7 +70,7 @@ public class DaylightController : MonoBehaviourSingleton<DaylightController>
         return _dayModeRange;
     }
 
-    private void UpdateDaylight(float time, bool yar)
+    private void UpdateDaylight(float time, bool warningTime)
     {
         var matchLength = GameManager.Instance.GameMode.MatchLength;
         // Guards against dividing by zero.

@@ -211,7 +211,7 @@ public static class MatchMakingManager
         }
     }
 
-    private static void CreatedLobbyRoom(Room a)
+    private static void CreatedLobbyRoom(Room room)
     {
         // Only the client that creates the lobby room gets here. It sends one notification per
         // creation.

@@ -38,10 +38,10 @@ public class NoClippingOrbitCameraController : OrbitCameraController
     {
         //calculate desiredDistance vs clippedDistance
         var clippedDistance = CalculateClippingDistance();
-        var a = Mathf.Min(_desiredDistance, clippedDistance);
+        var targetDistance = Mathf.Min(_desiredDistance, clippedDistance);
         // Distance moves at most _clippingAdjustmentSpeed per frame toward the nearer of desired
         // and clipped distance, so it pulls in and eases out at that rate.
-        _distance = Mathf.MoveTowards(_distance, a, _clippingAdjustmentSpeed);
+        _distance = Mathf.MoveTowards(_distance, targetDistance, _clippingAdjustmentSpeed);
 
         transform.localPosition = new Vector3(0, 0, -_distance);
     }

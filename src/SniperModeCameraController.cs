@@ -33,13 +33,13 @@ public class SniperModeCameraController : CameraModeController
 
         forward = Quaternion.AngleAxis(horInput, up) * forward;
 
-        var e = Quaternion.AngleAxis(verInput, right) * forward;
-        var desiredUp = Vector3.Angle(e, up);
+        var pitchedForward = Quaternion.AngleAxis(verInput, right) * forward;
+        var desiredUp = Vector3.Angle(pitchedForward, up);
         // Pitch is applied only while the view stays more than 20 degrees from straight up or
         // down; otherwise the pitch input for the frame is dropped.
         if(desiredUp > 20f && desiredUp < 160f)
         {
-            forward = e;
+            forward = pitchedForward;
         }
 
         // Rebuilds a right-angled up vector so the view never rolls relative to the snail.

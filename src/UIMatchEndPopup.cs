@@ -233,11 +233,10 @@ public class UIMatchEndPopup : MonoBehaviour
 
     private void DisplayMatchResult()
     {
-        // This holds the winning team's id, not the local one; a loss is shown only when the
-        // opponents won, so any other value shows a win.
-        int localTeamId = (int)Snails.GameManager.Instance.WinningTeam;
+        // A loss is shown only when the opponents won, so any other value shows a win.
+        int winningTeamId = (int)Snails.GameManager.Instance.WinningTeam;
 
-        if (_opponentTeam.TeamId == localTeamId)
+        if (_opponentTeam.TeamId == winningTeamId)
         {
             _winResultsDisplay.SetActive(false);
             _loseResultsDisplay.SetActive(true);

@@ -116,8 +116,8 @@ public abstract class WeaponAimController : MonoBehaviour, IPunObservable {
     /// Counts as moving only while the remaining angle is more than _deadZone degrees.
     /// </summary>
     protected virtual void HandleMovingCheck() {
-        float eulerAngles = Mathf.Abs(Quaternion.Angle(Quaternion.Euler(_desiredEulers), transform.localRotation));
-        IsMoving = eulerAngles > _deadZone;
+        float remainingAngle = Mathf.Abs(Quaternion.Angle(Quaternion.Euler(_desiredEulers), transform.localRotation));
+        IsMoving = remainingAngle > _deadZone;
     }
 
     /// <summary>

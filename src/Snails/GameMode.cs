@@ -295,39 +295,39 @@ namespace Snails
         protected virtual void BalanceTeamCount()
         {
             var teams = Utils.SelfInstantiatingSingleton<TeamManager>.Instance.Teams;
-            var largestTeam = teams[(int)Enums.TeamColors.Blue];
-            var smallestTeam = teams[(int)Enums.TeamColors.Red];
+            var blueTeam = teams[(int)Enums.TeamColors.Blue];
+            var redTeam = teams[(int)Enums.TeamColors.Red];
 
-            int teamCountDiff = Math.Abs(largestTeam.PlayerCount - smallestTeam.PlayerCount);
+            int teamCountDiff = Math.Abs(blueTeam.PlayerCount - redTeam.PlayerCount);
 
             if (teamCountDiff > 1)
             {
                 int playersToMove = teamCountDiff / 2;
 
-                bool teamOneIsSmallest = (largestTeam.PlayerCount < smallestTeam.PlayerCount);
+                bool teamOneIsSmallest = (blueTeam.PlayerCount < redTeam.PlayerCount);
 
                 // Decide which is the largest team.
-                int smallestTeamCount = largestTeam.PlayerCount;
-                int largestTeamCount = smallestTeam.PlayerCount;
+                int blueTeamCount = blueTeam.PlayerCount;
+                int redTeamCount = redTeam.PlayerCount;
 
                 if (teamOneIsSmallest)
                 {
                     // Switching largest teams from Team Two to Team One.
 
-                    if (smallestTeam.Teammates.Count > playersToMove)
+                    if (redTeam.Teammates.Count > playersToMove)
                     {
                         for (int i = 0; i < playersToMove; i++)
                         {
                             // No further action necessary at this time.
-                            if (smallestTeamCount >= 4)
+                            if (blueTeamCount >= 4)
                             {
                                 break;
                             }
 
-                            PhotonPlayer player = smallestTeam.Teammates[i];
+                            PhotonPlayer player = redTeam.Teammates[i];
                             SwitchTeam(player, (int)Enums.TeamColors.Blue);
 
-                            smallestTeamCount++;
+                            blueTeamCount++;
                         }
                     }
                 }
@@ -335,20 +335,20 @@ namespace Snails
                 {
                     // Switching from Team One to Team Two.
 
-                    if (largestTeam.Teammates.Count > playersToMove)
+                    if (blueTeam.Teammates.Count > playersToMove)
                     {
                         for (int i = 0; i < playersToMove; i++)
                         {
                             // No further action necessary at this time.
-                            if (largestTeamCount >= 4)
+                            if (redTeamCount >= 4)
                             {
                                 break;
                             }
 
-                            PhotonPlayer player = largestTeam.Teammates[i];
+                            PhotonPlayer player = blueTeam.Teammates[i];
                             SwitchTeam(player, (int)Enums.TeamColors.Red);
 
-                            largestTeamCount++;
+                            redTeamCount++;
                         }
                     }
                 }
