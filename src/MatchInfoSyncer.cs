@@ -98,7 +98,7 @@ public class MatchInfoSyncer : PunBehaviourSingleton<MatchInfoSyncer>
             yield break;
         }
 
-       var playerInfo = PlayerInfoManager.Instance.GetPlayerInfoByPhotonPlayer(player);
+       PlayerInfoManager.Instance.GetPlayerInfoByPhotonPlayer(player);
     }
     
     private void _RecordHit(DamageInfo info)

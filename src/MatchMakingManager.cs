@@ -393,8 +393,7 @@ public static class MatchMakingManager
     {
         // Casting to string throws if "Level" holds a value that is not a string. A missing key
         // gives null.
-        bool result = (levelFilter != null && levelFilter.Contains(Constants.SceneNames.GetSceneFriendlyName((string)room.CustomProperties["Level"])) == false);
-        return result;
+        return (levelFilter != null && levelFilter.Contains(Constants.SceneNames.GetSceneFriendlyName((string)room.CustomProperties["Level"])) == false);
     }
 
     /// <summary>
@@ -407,16 +406,14 @@ public static class MatchMakingManager
     {
         // Enum.Parse throws on a null or unknown mode string, so one bad room stops the whole
         // filter.
-        bool result = (gameModeFilter != null && gameModeFilter.Contains((Enums.GameModeType)System.Enum.Parse(typeof(Enums.GameModeType), (string)room.CustomProperties["GameMode"])) == false);
-        return result;
+        return (gameModeFilter != null && gameModeFilter.Contains((Enums.GameModeType)System.Enum.Parse(typeof(Enums.GameModeType), (string)room.CustomProperties["GameMode"])) == false);
     }
 
     private static bool IsPrivateMatch(RoomInfo room)
     {
         // Any value that is not empty counts as private. A value that is not a string makes the
         // cast throw.
-        bool result = (string.IsNullOrEmpty((string)room.CustomProperties["PrivateMatch"]) == false);
-        return result;
+        return (string.IsNullOrEmpty((string)room.CustomProperties["PrivateMatch"]) == false);
     }
 
     /// <summary>
@@ -426,26 +423,22 @@ public static class MatchMakingManager
     private static bool IsFull(RoomInfo room)
     {
         // This compares for equality only, so a room over its limit does not count as full.
-        bool result = (room.MaxPlayers == room.PlayerCount);
-        return result;
+        return (room.MaxPlayers == room.PlayerCount);
     }
 
     private static bool IsLobby(RoomInfo room)
     {
-        bool result = HasAtLeastOneTrueProperty(room, "LobbyRoom");
-        return result;
+        return HasAtLeastOneTrueProperty(room, "LobbyRoom");
     }
 
     private static bool IsNotLobby(RoomInfo room)
     {
-        bool result = !HasAtLeastOneTrueProperty(room, "LobbyRoom");
-        return result;
+        return !HasAtLeastOneTrueProperty(room, "LobbyRoom");
     }
 
     private static bool IsCorrupt(RoomInfo room)
     {
-        bool result = HasAtLeastOneTrueProperty(room, "RoomCorrupt");
-        return result;
+        return HasAtLeastOneTrueProperty(room, "RoomCorrupt");
     }
 
      /// <summary>

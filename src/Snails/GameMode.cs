@@ -760,9 +760,7 @@ namespace Snails
 
         private int ConnectedPlayersOnTeam(Enums.TeamNumbers teamNumber)
         {
-            int players = Teams[(int)teamNumber].PlayerCount;
-
-            return players;
+            return Teams[(int)teamNumber].PlayerCount;
         }
 
         protected virtual void EndMatch(int winningTeam)
@@ -887,7 +885,7 @@ namespace Snails
             {
                 int localTeam = (int)PhotonNetwork.player.CustomProperties["Team"];
                 float playTime = Time.realtimeSinceStartup - _playTimeStart;
-                PlayerInfoManager.Instance.RecordMatchEnd((int)winningTeam, localTeam, playTime);
+                PlayerInfoManager.Instance.RecordMatchEnd(winningTeam, localTeam, playTime);
             }
 
             DisablePlayers();
