@@ -504,7 +504,7 @@ namespace Chimera.Unity.LiveOps
                             {
                                 try
                                 {
-                                    Dictionary<string, object> data = (Dictionary<string, object>)KoTextTools.jsonSerializer.Deserialize<Dictionary<string, object>>(messageString);
+                                    Dictionary<string, object> data = KoTextTools.jsonSerializer.Deserialize<Dictionary<string, object>>(messageString);
                                     BasicMailLetter letter = new BasicMailLetter();
                                     letter.title = heading.ToString();
                                     KoMailMan.ApplyMailOptionsToLetter(letter, data);
