@@ -708,7 +708,7 @@ namespace Chimera.Newtonsoft.Json
 		public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
 		{
             // A null token or a JSON null becomes a null string, which is then passed through
-            // HashedString's explicit conversion.
+            // HashedString's implicit conversion.
             return (Core.HashedString)((reader != null && reader.Value != null) ? reader.Value.ToString() : null);
 		}
     }
