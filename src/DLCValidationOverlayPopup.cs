@@ -22,7 +22,7 @@ public class DLCValidationOverlayPopup : BasePopup
         CloudCodeManager.RunCloudScriptFailed += CloudCodeFailed;
     }
 
-    private void CloudCodeFailed(string blah)
+    private void CloudCodeFailed(string error)
     {
         Close();
     }

@@ -19,13 +19,13 @@ public class PrefabEquipmentSlot : EquipmentSlot {
 	/// </summary>
 	public override LoadoutController Equip(BaseProfile profile) {
 		if (profile == null || profile is ProfileWithPrefab) {
-			var skinProfile = profile as ProfileWithPrefab;
+			var prefabProfile = profile as ProfileWithPrefab;
 			if (_loadoutItem != null) {
 				Destroy(_loadoutItem.gameObject);
 			}
 
-			if (skinProfile != null && !string.IsNullOrEmpty(skinProfile.PrefabName)) {
-				var hatPrefab = SkyVuResources.Instance.Load<LoadoutController>(skinProfile.PrefabName);
+			if (prefabProfile != null && !string.IsNullOrEmpty(prefabProfile.PrefabName)) {
+				var hatPrefab = SkyVuResources.Instance.Load<LoadoutController>(prefabProfile.PrefabName);
 				_loadoutItem = Instantiate(hatPrefab, Vector3.zero, Quaternion.identity, transform);
 				return _loadoutItem;
 			}
