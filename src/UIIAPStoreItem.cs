@@ -41,7 +41,7 @@ public class UIIAPStoreItem : MonoBehaviour
 
         // Cost is held in hundredths, e.g. 499 becomes 4.99, formatted in the current culture's
         // currency.
-        float priceAmount = (float)_profile.FirstCostAmount / 100.0f;
+        float priceAmount = _profile.FirstCostAmount / 100.0f;
         _priceText.text = priceAmount.ToString("C");
 
         _icon.sprite = _profile.Icon;
